@@ -1,0 +1,6 @@
+/// <summary>
+/// Has no members and serves only as a named type.
+/// </summary>
+public class WorldMapDefine
+{
+}
