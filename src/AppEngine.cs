@@ -700,6 +700,11 @@ public class AppEngine : CSingletonMonoBehaviour<AppEngine>, IEventReceiver
         return 0;
     }
 
+    public class GameFlow
+    {
+        public const int IM_SDK = 2;
+    }
+
     public enum ResUrlType
     {
         Editor,

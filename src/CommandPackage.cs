@@ -26,6 +26,8 @@ public class CommandPackage
 
     public CommandPackage(byte[] _buff, int _buffSize)
     {
+        iBufSize = Constants.DEFAULT_PACKAGE_SIZE;
+        _data = new byte[Constants.DEFAULT_PACKAGE_SIZE];
         if((iWPos + _buffSize) > iBufSize )
         {
             Resize(iBufSize + Constants.PACKAGE_INCREMENT);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using JALRINIX;
 using UnityEngine;
 using System;
 using UnityEngine.EventSystems;

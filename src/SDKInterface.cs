@@ -5,7 +5,6 @@ using DG.Tweening;
 using System;
 using Facebook;
 using Facebook.Unity;
-using com.fyber.unity;
 
 [SLua.CustomLuaClassAttribute()]
 public abstract class SDKInterface :MonoBehaviour {

@@ -5,7 +5,6 @@ using System;
 using System.Text.RegularExpressions;
 
 using com.adjust.sdk;
-using com.unity3d.player;
 
 [SLua.CustomLuaClassAttribute()]
 public class SDKInterfaceAndroid : SDKInterface {

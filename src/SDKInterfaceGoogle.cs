@@ -6,7 +6,6 @@ using System;
 using System.Text.RegularExpressions;
 using GooglePlayGames;
 
-using com.unity3d.player;
 
 [SLua.CustomLuaClassAttribute()]
 public class SDKInterfaceGoogle : SDKInterfaceAndroid {

@@ -76,7 +76,7 @@ public class UIFollow : MonoBehaviour {
             return result.gameObject;
         }
         GameObject temp = new GameObject(BuildName);
-        temp.transform.SetParent(GameObject.Find("UINode(Clone)UIROOT").transform.Find("BuildRoot"));
+        temp.transform.SetParent(GameObject.Find("UINode(Clone)/UIROOT").transform.Find("BuildRoot"));
         temp.transform.SetAsLastSibling();
         temp.transform.localPosition = Vector3.zero;
         temp.transform.localScale = Vector3.one;

@@ -1,4 +1,3 @@
-using JALRINIX;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using SLua;

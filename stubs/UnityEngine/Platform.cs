@@ -1,0 +1,88 @@
+// Stand-in for the device side that Unity reaches from UnityEngine: the Java bridge (AndroidJavaObject/Class answer every call
+// with "", false, 0 or a new object, and record it) and Social.localUser (a sign-in that never succeeds).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.SocialPlatforms;
+
+namespace UnityEngine
+{
+    public class AndroidJavaObject : IDisposable
+    {
+        // Stand-in only: every call that reached the Java side, as "method(arg, arg)".
+        public static readonly List<string> Calls = new List<string>();
+        protected string className;
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; Record("new " + className, args); }
+        protected AndroidJavaObject(string className, bool quiet) { this.className = className; }
+        void Record(string method, object[] args)
+        {
+            var s = method + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a == null ? "null" : a.ToString())) + ")";
+            lock (Calls) Calls.Add(s);
+            Debug.Log("[Java " + className + "] " + s);
+        }
+        static T Answer<T>(string name)
+        {
+            if (typeof(T) == typeof(string)) return (T)(object)"";
+            if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T))) return (T)(object)new AndroidJavaObject(name, true);
+            return default(T);
+        }
+        public void Call(string methodName, params object[] args) { Record(methodName, args); }
+        public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
+        public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
+        public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
+        public T Get<T>(string fieldName) { return Answer<T>(fieldName); }
+        public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName); }
+        public void Set<T>(string fieldName, T value) { Record("set " + fieldName, new object[] { value }); }
+        public void SetStatic<T>(string fieldName, T value) { Record("set " + fieldName, new object[] { value }); }
+        public void Dispose() { }
+    }
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className, true) { }
+    }
+
+    public static class Social
+    {
+        public static ISocialPlatform Active { get; set; } = new Local();
+        public static ILocalUser localUser { get { return Active.localUser; } }
+        class Local : ISocialPlatform
+        {
+            readonly LocalUser user = new LocalUser();
+            public ILocalUser localUser { get { return user; } }
+        }
+        class LocalUser : ILocalUser
+        {
+            public string id { get { return ""; } }
+            public string userName { get { return ""; } }
+            public bool isFriend { get { return false; } }
+            public UserState state { get { return UserState.Offline; } }
+            public bool authenticated { get { return false; } }
+            public bool underage { get { return false; } }
+            public void Authenticate(Action<bool> callback) { callback?.Invoke(false); }
+            public void Authenticate(Action<bool, string> callback) { callback?.Invoke(false, "not signed in"); }
+        }
+    }
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+    public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
+    public interface IUserProfile
+    {
+        string userName { get; }
+        string id { get; }
+        bool isFriend { get; }
+        UserState state { get; }
+    }
+    public interface ILocalUser : IUserProfile
+    {
+        void Authenticate(Action<bool> callback);
+        void Authenticate(Action<bool, string> callback);
+        bool authenticated { get; }
+        bool underage { get; }
+    }
+    public interface ISocialPlatform
+    {
+        ILocalUser localUser { get; }
+    }
+}
