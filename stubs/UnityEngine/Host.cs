@@ -21,9 +21,7 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.m_delta = FrameTime * Time.timeScale;
-            Time.unscaledDeltaTime = FrameTime;
             Time.time += Time.m_delta;
-            Time.unscaledTime += FrameTime;
             SceneManagement.SceneManager.CompleteLoads();
             foreach (var mb in World.Live()) if (!mb.started && !mb.destroyed && mb.isActiveAndEnabled) { mb.started = true; Messages.Send(mb, "Start"); }
             fixedAcc += Time.m_delta;
@@ -70,7 +68,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (var go in World.objects.ToArray()) if (go.transform.m_parent == null) World.DestroyNow(go);
-            World.objects.Clear(); World.behaviours.Clear(); World.pendingDestroy.Clear(); World.timedDestroy.Clear();
+            World.objects.Clear(); World.behaviours.Clear(); World.pendingDestroy.Clear();
             World.activeScene = "Launcher";
             Coroutines.all.Clear(); Coroutines.timers.Clear();
             SceneManagement.SceneManager.pending.Clear();
@@ -91,11 +89,7 @@ namespace UnityEngine
         internal static bool inFixed;
         static Stopwatch clock = Stopwatch.StartNew();
         public static float deltaTime { get { return inFixed ? fixedDeltaTime : m_delta; } }
-        public static float unscaledDeltaTime { get; internal set; }
-        public static float smoothDeltaTime { get { return m_delta; } }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
-        public static float timeSinceLevelLoad { get { return time; } }
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
@@ -103,7 +97,7 @@ namespace UnityEngine
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
         internal static void Reset()
         {
-            m_delta = 0; inFixed = false; unscaledDeltaTime = 0; time = 0; unscaledTime = 0; fixedTime = 0;
+            m_delta = 0; inFixed = false; time = 0; fixedTime = 0;
             fixedDeltaTime = 0.02f; timeScale = 1; frameCount = 0; clock.Restart();
         }
     }
@@ -113,10 +107,7 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -127,9 +118,6 @@ namespace UnityEngine
         static Vector3 prevMouse;
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         public static Vector3 mousePosition { get; set; }
-        public static bool multiTouchEnabled { get; set; } = true;
-        public static bool touchSupported { get { return true; } }
-        public static bool mousePresent { get { return true; } }
         public static Touch[] touches { get { return (Touch[])m_touches.Clone(); } }
         public static int touchCount { get { return m_touches.Length; } }
         public static Touch GetTouch(int index)
@@ -141,8 +129,6 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) { return GetMouseButton(button) && !prevButtons[button]; }
         public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && !buttons[button] && prevButtons[button]; }
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0f; }
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-        public static Vector2 mouseScrollDelta { get { return new Vector2(0, GetAxis("Mouse ScrollWheel")); } }
 
         // Stand-in only: what the device reports. Values stay until set again.
         public static void SetTouches(params Touch[] touches) { m_touches = touches == null ? new Touch[0] : (Touch[])touches.Clone(); }
@@ -155,7 +141,7 @@ namespace UnityEngine
             for (int b = 0; b < 3; b++)
             {
                 if (buttons[b] == prevButtons[b]) continue;
-                e.type = buttons[b] ? EventType.MouseDown : EventType.MouseUp; e.button = b; e.clickCount = 1;
+                e.type = buttons[b] ? EventType.MouseDown : EventType.MouseUp; e.button = b;
                 return e;
             }
             for (int b = 0; b < 3; b++)
@@ -171,7 +157,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             m_touches = new Touch[0]; buttons = new bool[3]; prevButtons = new bool[3]; axes.Clear();
-            mousePosition = prevMouse = Vector3.zero; multiTouchEnabled = true;
+            mousePosition = prevMouse = Vector3.zero;
         }
     }
 
@@ -183,8 +169,6 @@ namespace UnityEngine
         public Vector2 mousePosition { get; set; }
         public Vector2 delta { get; set; }
         public int button { get; set; }
-        public int clickCount { get; set; }
-        public bool isMouse { get { return type <= EventType.MouseDrag; } }
         public void Use() { type = EventType.Used; }
     }
 
@@ -192,23 +176,14 @@ namespace UnityEngine
     {
         public int width { get; set; }
         public int height { get; set; }
-        public int refreshRate { get; set; }
-        public override string ToString() { return width + " x " + height + " @ " + refreshRate + "Hz"; }
     }
-    public enum ScreenOrientation { Unknown = 0, Portrait = 1, PortraitUpsideDown = 2, LandscapeLeft = 3, LandscapeRight = 4, AutoRotation = 5, Landscape = 3 }
-    public static class SleepTimeout { public const int NeverSleep = -1, SystemSetting = -2; }
     public static class Screen
     {
         public static int width { get; set; } = 1136;
         public static int height { get; set; } = 640;
-        public static float dpi { get; set; } = 326;
-        public static bool fullScreen { get; set; } = true;
-        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
-        public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-        public static void SetResolution(int w, int h, bool full, int preferredRefreshRate) { SetResolution(w, h, full); }
-        internal static void Reset() { width = 1136; height = 640; dpi = 326; fullScreen = true; sleepTimeout = SleepTimeout.SystemSetting; orientation = ScreenOrientation.LandscapeLeft; }
+        public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
+        public static void SetResolution(int w, int h, bool full) { width = w; height = h; }
+        internal static void Reset() { width = 1136; height = 640; }
     }
 
     public enum SystemLanguage
@@ -219,18 +194,11 @@ namespace UnityEngine
         ChineseTraditional, Unknown, Hugarian = 18
     }
     public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
+    enum LogType { Error, Warning, Log, Exception }
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-        public static event LogCallback logMessageReceived, logMessageReceivedThreaded;
-        internal static void RaiseLog(string condition, string stack, LogType type)
-        {
-            logMessageReceivedThreaded?.Invoke(condition, stack, type);
-            logMessageReceived?.Invoke(condition, stack, type);
-        }
         static string m_persistent;
         static string DefaultData
         {
@@ -245,27 +213,17 @@ namespace UnityEngine
             get { var p = m_persistent ?? DefaultData; Directory.CreateDirectory(p); return p; }
             set { m_persistent = value; PlayerPrefs.cache = null; }
         }
-        public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-        public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-        public static string temporaryCachePath { get { var p = Path.Combine(Path.GetTempPath(), "GameClient"); Directory.CreateDirectory(p); return p; } }
         public static string version { get; set; } = "1.0.0";
-        public static string unityVersion { get { return "2019.1.0f1"; } }
-        public static string identifier { get; set; } = "com.game.client";
-        public static string productName { get; set; } = "GameClient";
-        public static string companyName { get; set; } = "GameCompany";
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public static bool isPlaying { get { return true; } }
-        public static bool isEditor { get { return false; } }
-        public static bool isMobilePlatform { get { return true; } }
         public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
         public static void Quit() { Debug.Log("Application.Quit"); }
         internal static void Reset()
         {
-            m_persistent = null; version = "1.0.0"; systemLanguage = SystemLanguage.English; targetFrameRate = -1; runInBackground = false;
+            m_persistent = null; version = "1.0.0"; systemLanguage = SystemLanguage.English; targetFrameRate = -1;
             internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
     }
@@ -274,7 +232,6 @@ namespace UnityEngine
     public static class Debug
     {
         static readonly object gate = new object();
-        public static bool isDebugBuild { get { return true; } }
         static void Write(LogType type, string msg)
         {
             lock (gate)
@@ -282,22 +239,12 @@ namespace UnityEngine
                 if (type == LogType.Log) Console.Out.WriteLine(msg);
                 else Console.Error.WriteLine((type == LogType.Warning ? "Warning: " : "Error: ") + msg);
             }
-            try { Application.RaiseLog(msg, "", type); } catch (System.Exception) { }
         }
         static string S(object o) { return o == null ? "Null" : o.ToString(); }
         public static void Log(object message) { Write(LogType.Log, S(message)); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Write(LogType.Warning, S(message)); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Write(LogType.Error, S(message)); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(System.Exception exception) { Write(LogType.Exception, S(exception)); }
-        public static void LogException(System.Exception exception, Object context) { LogException(exception); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, S(message)); }
     }
 
     // Kept in <persistentDataPath>/PlayerPrefs.txt, one "type<TAB>key<TAB>value" line per key, written on every change.
@@ -344,7 +291,6 @@ namespace UnityEngine
         public static string GetString(string key, string defaultValue = "") { return Get(key, 's') ?? defaultValue; }
         public static bool HasKey(string key) { lock (typeof(PlayerPrefs)) return Data.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (typeof(PlayerPrefs)) { Data.Remove(key); Save(); } }
-        public static void DeleteAll() { lock (typeof(PlayerPrefs)) { Data.Clear(); Save(); } }
         public static void Save()
         {
             lock (typeof(PlayerPrefs))
@@ -363,12 +309,6 @@ namespace UnityEngine
                     return string.Concat(md5.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName)).Select(b => b.ToString("x2")));
             }
         }
-        public static string deviceModel { get { return "Stand-in Device"; } }
-        public static string deviceName { get { return Environment.MachineName; } }
-        public static string operatingSystem { get { return System.Runtime.InteropServices.RuntimeInformation.OSDescription; } }
-        public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-        public static int processorCount { get { return Environment.ProcessorCount; } }
-        public static string graphicsDeviceName { get { return "Null Device"; } }
     }
 
     // ICMP echo in the background; time stays -1 until a reply came (an unreachable host never finishes, as in Unity).
@@ -401,37 +341,26 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
     public struct Scene
     {
         internal string m_name;
         public string name { get { return m_name; } }
-        public bool isLoaded { get { return m_name != null; } }
-        public bool IsValid() { return m_name != null; }
-        public static bool operator ==(Scene a, Scene b) { return a.m_name == b.m_name; }
-        public static bool operator !=(Scene a, Scene b) { return a.m_name != b.m_name; }
-        public override bool Equals(object o) { return o is Scene s && s == this; }
-        public override int GetHashCode() { return m_name == null ? 0 : m_name.GetHashCode(); }
     }
     // Scenes are content and not written: loading one destroys the roots not kept by DontDestroyOnLoad and names the active scene.
     public static class SceneManager
     {
         internal static List<KeyValuePair<string, AsyncOperation>> pending = new List<KeyValuePair<string, AsyncOperation>>();
         public static Scene GetActiveScene() { return new Scene { m_name = UnityEngine.World.activeScene }; }
-        public static int sceneCount { get { return 1; } }
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        public static void LoadScene(string sceneName)
         {
-            if (mode == LoadSceneMode.Single)
                 foreach (var go in UnityEngine.World.objects.ToArray())
                     if (go.transform.parent == null && !go.dontDestroy) Object.Destroy(go);
             UnityEngine.World.activeScene = sceneName;
         }
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
+        public static AsyncOperation LoadSceneAsync(string sceneName)
         {
             var op = new AsyncOperation();
-            pending.Add(new KeyValuePair<string, AsyncOperation>(mode == LoadSceneMode.Single ? sceneName : "+" + sceneName, op));
+            pending.Add(new KeyValuePair<string, AsyncOperation>(sceneName, op));
             return op;
         }
         // At the start of the next frame: the load finishes (held at progress 0.9 while allowSceneActivation is false).
@@ -442,7 +371,7 @@ namespace UnityEngine.SceneManagement
                 var op = kv.Value;
                 if (!op.allowSceneActivation) { op.progress = 0.9f; continue; }
                 pending.Remove(kv);
-                if (!kv.Key.StartsWith("+")) LoadScene(kv.Key);
+                LoadScene(kv.Key);
                 op.Complete();
             }
         }

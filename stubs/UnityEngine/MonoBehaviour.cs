@@ -12,7 +12,6 @@ namespace UnityEngine
         internal bool awoken, started;
         public MonoBehaviour() { }
         public static void print(object message) { Debug.Log(message); }
-        public bool useGUILayout = true;
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -28,22 +27,19 @@ namespace UnityEngine
             Coroutines.Advance(c);
             return c;
         }
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
-            var m = Messages.Find(GetType(), methodName, value == null ? 0 : 1);
+            var m = Messages.Find(GetType(), methodName, 0);
             if (m == null || !typeof(IEnumerator).IsAssignableFrom(m.ReturnType))
             {
                 Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
                 return null;
             }
-            var c = StartCoroutine((IEnumerator)m.Invoke(this, value == null ? null : new[] { value }));
-            if (c != null) c.methodName = methodName;
+            var c = StartCoroutine((IEnumerator)m.Invoke(this, null));
             return c;
         }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in Coroutines.all) if (c.owner == (object)this && c.root == routine) c.done = true; }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopCoroutine(string methodName) { foreach (var c in Coroutines.all) if (c.owner == (object)this && c.methodName == methodName) c.done = true; }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
 
         public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
@@ -53,8 +49,6 @@ namespace UnityEngine
         }
         public void CancelInvoke() { Coroutines.timers.RemoveAll(t => t.owner == this); }
         public void CancelInvoke(string methodName) { Coroutines.timers.RemoveAll(t => t.owner == this && t.method == methodName); }
-        public bool IsInvoking(string methodName) { return Coroutines.timers.Any(t => t.owner == this && t.method == methodName); }
-        public bool IsInvoking() { return Coroutines.timers.Any(t => t.owner == this); }
     }
 
     public class YieldInstruction { }
@@ -62,7 +56,6 @@ namespace UnityEngine
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
-        internal string methodName;
         internal Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         internal int kind, frame;   // kind: 0 next frame, 1 seconds, 2 end of frame, 3 another coroutine, 4 async operation
@@ -71,39 +64,13 @@ namespace UnityEngine
     }
     public sealed class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float seconds) { this.seconds = seconds; } }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public virtual void Reset() { }
-    }
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        float end;
-        public WaitForSecondsRealtime(float time) { end = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < end; } }
-    }
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        Func<bool> p; public WaitUntil(Func<bool> predicate) { p = predicate; }
-        public override bool keepWaiting { get { return !p(); } }
-    }
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        Func<bool> p; public WaitWhile(Func<bool> predicate) { p = predicate; }
-        public override bool keepWaiting { get { return p(); } }
-    }
     public class AsyncOperation : YieldInstruction
     {
         bool m_done;
         public bool isDone { get { return m_done; } }
         public float progress { get; internal set; }
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { m_done = true; progress = 1f; completed?.Invoke(this); }
+        internal void Complete() { m_done = true; progress = 1f; }
     }
 
     // Finds and calls messages: the most-derived declaration (any access) below MonoBehaviour, once.
@@ -194,7 +161,7 @@ namespace UnityEngine
                 if (t.owner.destroyed) { timers.Remove(t); continue; }
                 if (Time.time + 1e-5f < t.next || !timers.Contains(t)) continue;
                 if (t.rate > 0) t.next += t.rate; else timers.Remove(t);
-                if (t.owner.isActiveAndEnabled || t.rate <= 0) Messages.Send(t.owner, t.method);
+                Messages.Send(t.owner, t.method);
             }
         }
     }
@@ -205,7 +172,6 @@ namespace UnityEngine
         internal static List<GameObject> objects = new List<GameObject>();
         internal static List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static List<Object> pendingDestroy = new List<Object>();
-        internal static List<KeyValuePair<float, Object>> timedDestroy = new List<KeyValuePair<float, Object>>();
         internal static string activeScene = "Launcher";
 
         internal static void Activate(Component c)
@@ -278,8 +244,6 @@ namespace UnityEngine
         }
         internal static void FlushDestroys()
         {
-            foreach (var kv in timedDestroy.ToArray())
-                if (Time.time + 1e-5f >= kv.Key) { timedDestroy.Remove(kv); pendingDestroy.Add(kv.Value); }
             while (pendingDestroy.Count > 0)
             {
                 var a = pendingDestroy.ToArray(); pendingDestroy.Clear();

@@ -12,7 +12,6 @@ namespace UnityEngine
         internal bool destroyed;
         string m_name = "";
         public virtual string name { get { return m_name; } set { m_name = value ?? ""; } }
-        public int GetInstanceID() { return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this); }
         static bool IsNull(Object o) { return (object)o == null || o.destroyed; }
         public static bool operator ==(Object a, Object b)
         {
@@ -29,28 +28,14 @@ namespace UnityEngine
         public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false); }
         public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false); }
         public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) { return Cloner.Clone(original, parent, worldPositionStays); }
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            var o = Cloner.Clone(original, null, false);
-            var t = o is GameObject g ? g.transform : (o as Component)?.transform;
-            if (t != null) { t.position = position; t.rotation = rotation; }
-            return o;
-        }
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false); }
         public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false); }
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays); }
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
         // Values other than GameObjects/components (Material, Mesh, TextAsset...) are copied member by member.
         internal virtual Object CloneAsset() { var o = (Object)MemberwiseClone(); o.destroyed = false; return o; }
 
         public static void Destroy(Object obj) { if (obj) World.pendingDestroy.Add(obj); }
-        public static void Destroy(Object obj, float t)
-        {
-            if (t <= 0) { Destroy(obj); return; }
-            World.timedDestroy.Add(new KeyValuePair<float, Object>(Time.time + t, obj));
-        }
         public static void DestroyImmediate(Object obj) { World.DestroyNow(obj); }
-        public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { World.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target is GameObject g ? g : (target as Component)?.gameObject;
@@ -67,7 +52,7 @@ namespace UnityEngine
                 if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) r.Add(go);
                 foreach (var c in go.components)
-                    if (type.IsInstanceOfType(c) && !(c is Behaviour b && !b.enabled)) r.Add(c);
+                    if (type.IsInstanceOfType(c) && !c.destroyed) r.Add(c);
             }
             return r.ToArray();
         }
@@ -80,18 +65,13 @@ namespace UnityEngine
         public Transform transform { get { return m_go?.transform; } }
         public override string name { get { return m_go != null ? m_go.name : base.name; } set { if (m_go != null) m_go.name = value; } }
         public string tag { get { return m_go.tag; } set { m_go.tag = value; } }
-        public bool CompareTag(string t) { return m_go.tag == t; }
         public T GetComponent<T>() { return m_go.GetComponent<T>(); }
         public Component GetComponent(Type t) { return m_go.GetComponent(t); }
-        public T[] GetComponents<T>() { return m_go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return m_go.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return m_go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return m_go.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return m_go.GetComponentInParent<T>(); }
-        public T[] GetComponentsInParent<T>() { return m_go.GetComponentsInParent<T>(); }
-        public void SendMessage(string methodName, object value = null) { m_go.SendMessage(methodName, value); }
-        public void BroadcastMessage(string methodName, object value = null) { m_go.BroadcastMessage(methodName, value); }
     }
 
     public class Behaviour : Component
@@ -118,7 +98,6 @@ namespace UnityEngine
         public int layer;
         string m_tag = "Untagged";
         public string tag { get { return m_tag; } set { m_tag = string.IsNullOrEmpty(value) ? "Untagged" : value; } }
-        public bool isStatic;
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
@@ -144,7 +123,6 @@ namespace UnityEngine
             if (m_active == value) return;
             World.ChangeActive(this, () => m_active = value);
         }
-        public bool CompareTag(string t) { return tag == t; }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
         public Component AddComponent(Type type)
@@ -164,9 +142,7 @@ namespace UnityEngine
         }
         public T GetComponent<T>() { foreach (var c in components) if (c is T t && !c.destroyed) return t; return default(T); }
         public Component GetComponent(Type type) { foreach (var c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c; return null; }
-        public Component GetComponent(string type) { foreach (var c in components) if (c.GetType().Name == type && !c.destroyed) return c; return null; }
         public T[] GetComponents<T>() { return components.Where(c => !c.destroyed).OfType<T>().ToArray(); }
-        public Component[] GetComponents(Type type) { return components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray(); }
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive) { var a = GetComponentsInChildren<T>(includeInactive); return a.Length > 0 ? a[0] : default(T); }
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -190,14 +166,6 @@ namespace UnityEngine
                 if (includeInactive || t.gameObject.activeInHierarchy)
                     foreach (var c in t.gameObject.components) if (c is T x && !c.destroyed) r.Add(x);
             return r.ToArray();
-        }
-        public void SendMessage(string methodName, object value = null)
-        {
-            foreach (var c in components.ToArray()) if (c is MonoBehaviour mb) Messages.Send(mb, methodName, value == null ? null : new[] { value });
-        }
-        public void BroadcastMessage(string methodName, object value = null)
-        {
-            foreach (var mb in GetComponentsInChildren<MonoBehaviour>()) Messages.Send(mb, methodName, value == null ? null : new[] { value });
         }
 
         // Find: active objects only; "a/b" matches b whose parent is a ("/a/b": a is a root).
@@ -231,16 +199,9 @@ namespace UnityEngine
     public abstract class PropertyAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string t) { tooltip = t; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string h) { header = h; } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute { public Type m_Type0; public RequireComponent(Type t) { m_Type0 = t; } }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
 
     // Clones a GameObject hierarchy the way Unity's Instantiate does: new components, serialized field values copied,
     // references into the cloned hierarchy remapped to the clones.
@@ -262,7 +223,7 @@ namespace UnityEngine
         }
         static GameObject Build(GameObject src, Dictionary<object, object> map)
         {
-            var go = new GameObject(src.name, false, null) { layer = src.layer, tag = src.tag, m_active = src.m_active, isStatic = src.isStatic };
+            var go = new GameObject(src.name, false, null) { layer = src.layer, tag = src.tag, m_active = src.m_active };
             map[src] = go;
             var st = src.transform;
             if (st is RectTransform srt) { var rt = new RectTransform(); go.m_transform.ReplaceWith(rt); rt.CopyRect(srt); }

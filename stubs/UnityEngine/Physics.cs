@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         public bool enabled = true;
         public bool isTrigger;
-        public Rigidbody attachedRigidbody { get { return GetComponentInParent<Rigidbody>(); } }
         // The collider's box in its transform's local space.
         internal virtual bool LocalBox(out Vector3 center, out Vector3 size) { center = size = Vector3.zero; return false; }
         internal bool WorldBox(out Vector3 min, out Vector3 max)
@@ -62,14 +61,11 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
     }
 
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4, AllLayers = -1, IgnoreRaycastLayer = 4;
-        public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-        public static bool queriesHitTriggers = true;
         internal static IEnumerable<Collider> Colliders()
         {
             foreach (var go in World.objects.ToArray())
@@ -80,7 +76,7 @@ namespace UnityEngine
         {
             var r = new List<RaycastHit>();
             foreach (var c in Colliders())
-                if ((layerMask & (1 << c.gameObject.layer)) != 0 && (queriesHitTriggers || !c.isTrigger) && c.Raycast(ray, out var h, maxDistance)) r.Add(h);
+                if ((layerMask & (1 << c.gameObject.layer)) != 0 && c.Raycast(ray, out var h, maxDistance)) r.Add(h);
             return r.OrderBy(h => h.distance).ToArray();
         }
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
@@ -89,14 +85,9 @@ namespace UnityEngine
             hitInfo = all.FirstOrDefault();
             return all.Length > 0;
         }
-        public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) { return RaycastAll(ray, maxDistance, layerMask).Length > 0; }
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), maxDistance, layerMask);
         }
 
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
@@ -141,13 +132,9 @@ namespace UnityEngine
         public float mass = 1f, drag, angularDrag = 0.05f;
         public bool useGravity = true, isKinematic;
         public RigidbodyConstraints constraints;
-        public Vector3 velocity, angularVelocity;
-        public void MovePosition(Vector3 position) { transform.position = position; }
-        public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
-        public void AddForce(Vector3 force) { if (!isKinematic && mass > 0) velocity += force / mass * Time.fixedDeltaTime; }
     }
 
-    [Flags] public enum CollisionFlags { None = 0, Sides = 1, CollidedSides = 1, Above = 2, CollidedAbove = 2, Below = 4, CollidedBelow = 4 }
+    [Flags] public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
 
     public class ControllerColliderHit
     {
@@ -155,7 +142,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
-        public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
         public Vector3 moveDirection { get; internal set; }
@@ -166,16 +152,12 @@ namespace UnityEngine
     public class CharacterController : Collider
     {
         public Vector3 center = Vector3.zero;
-        public float radius = 0.5f, height = 2f, slopeLimit = 45f, stepOffset = 0.3f, skinWidth = 0.08f;
-        public bool isGrounded { get; private set; }
-        public Vector3 velocity { get; private set; }
-        public CollisionFlags collisionFlags { get; private set; }
+        public float radius = 0.5f, height = 2f;
         internal override bool LocalBox(out Vector3 c, out Vector3 s) { c = center; s = new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2); return true; }
         public CollisionFlags Move(Vector3 motion)
         {
             var t = transform;
             t.position += motion;
-            velocity = Time.deltaTime > 0 ? motion / Time.deltaTime : Vector3.zero;
             var flags = CollisionFlags.None;
             var mid = t.TransformPoint(center);
             foreach (var c in Physics.Colliders().ToList())
@@ -192,14 +174,12 @@ namespace UnityEngine
                 foreach (var comp in gameObject.components.ToArray())
                     if (comp is MonoBehaviour mb && !mb.destroyed && mb.isActiveAndEnabled) Messages.Send(mb, "OnControllerColliderHit", new object[] { hit });
             }
-            isGrounded = (flags & CollisionFlags.Below) != 0;
-            return collisionFlags = flags;
+            return flags;
         }
         bool Physics_Overlap(Collider c)
         {
             if (!WorldBox(out var amin, out var amax) || !c.WorldBox(out var bmin, out var bmax)) return false;
             return amin.x < bmax.x && amax.x > bmin.x && amin.y < bmax.y && amax.y > bmin.y && amin.z < bmax.z && amax.z > bmin.z;
         }
-        public bool SimpleMove(Vector3 speed) { Move(speed * Time.deltaTime); return isGrounded; }
     }
 }

@@ -6,15 +6,11 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
 
     public sealed class Camera : Behaviour
     {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f, depth;
+        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f;
         public bool orthographic;
-        public int cullingMask = -1;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0);
         public Rect rect = new Rect(0, 0, 1, 1);
         static IEnumerable<Camera> Live()
         {
@@ -24,7 +20,6 @@ namespace UnityEngine
         }
         public static Camera main { get { return Live().FirstOrDefault(c => c.gameObject.tag == "MainCamera"); } }
         public static Camera[] allCameras { get { return Live().ToArray(); } }
-        public static int allCamerasCount { get { return Live().Count(); } }
         public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
         public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
         public float aspect { get { return pixelHeight == 0 ? 1 : (float)pixelWidth / pixelHeight; } }
@@ -44,18 +39,15 @@ namespace UnityEngine
         }
         Vector3 ToLocal(Vector3 p) { var t = transform; return Quaternion.Inverse(t.rotation) * (p - t.position); }
         Vector3 ToWorld(Vector3 l) { var t = transform; return t.position + t.rotation * l; }
-        public Vector3 WorldToViewportPoint(Vector3 p) { return LocalToViewport(ToLocal(p)); }
         public Vector3 ViewportToWorldPoint(Vector3 v) { return ToWorld(ViewportToLocal(v)); }
-        public Vector3 ScreenToViewportPoint(Vector3 s) { return new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z); }
-        public Vector3 ViewportToScreenPoint(Vector3 v) { return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
-        public Vector3 WorldToScreenPoint(Vector3 p) { return ViewportToScreenPoint(WorldToViewportPoint(p)); }
-        public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(ScreenToViewportPoint(s)); }
-        public Ray ViewportPointToRay(Vector3 v)
+        public Vector3 WorldToScreenPoint(Vector3 p) { var v = LocalToViewport(ToLocal(p)); return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z); }
+        public Vector3 ScreenToWorldPoint(Vector3 s) { return ViewportToWorldPoint(new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z)); }
+        // From the near plane through the screen point.
+        public Ray ScreenPointToRay(Vector3 s)
         {
-            var near = ViewportToWorldPoint(new Vector3(v.x, v.y, nearClipPlane));
-            return new Ray(near, orthographic ? transform.forward : near - transform.position);
+            var near = ScreenToWorldPoint(new Vector3(s.x, s.y, nearClipPlane));
+            return new Ray(near, orthographic ? transform.rotation * Vector3.forward : near - transform.position);
         }
-        public Ray ScreenPointToRay(Vector3 s) { return ViewportPointToRay(ScreenToViewportPoint(s)); }
     }
 
     public class Shader : Object
@@ -70,61 +62,42 @@ namespace UnityEngine
                 return s;
             }
         }
-        public static int PropertyToID(string name) { return name.GetHashCode(); }
     }
 
     public class Material : Object
     {
         internal Dictionary<string, object> props = new Dictionary<string, object>();
-        internal HashSet<string> keywords = new HashSet<string>();
         int m_queue = -1;
         public Shader shader;
         public Material(Shader shader) { this.shader = shader; name = ""; }
         public Material(Material source)
         {
             shader = source.shader; name = source.name; m_queue = source.m_queue;
-            props = new Dictionary<string, object>(source.props); keywords = new HashSet<string>(source.keywords);
+            props = new Dictionary<string, object>(source.props);
         }
         internal override Object CloneAsset() { return new Material(this); }
         public int renderQueue { get { return m_queue >= 0 ? m_queue : shader != null ? shader.renderQueue : 2000; } set { m_queue = value; } }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
-        public string[] shaderKeywords { get { return keywords.ToArray(); } set { keywords = new HashSet<string>(value ?? new string[0]); } }
         // A property exists once it was set or declared (by the .mat file that made the material).
         public bool HasProperty(string name) { return props.ContainsKey(name); }
         T Get<T>(string name, T def) { return props.TryGetValue(name, out var v) && v is T t ? t : def; }
         public void SetFloat(string name, float value) { props[name] = value; }
         public float GetFloat(string name) { return props.TryGetValue(name, out var v) ? Convert.ToSingle(v is Color c ? c.r : v is Texture ? 0 : v ?? 0f) : 0f; }
-        public void SetInt(string name, int value) { props[name] = (float)value; }
-        public int GetInt(string name) { return (int)GetFloat(name); }
         public void SetColor(string name, Color value) { props[name] = value; }
         public Color GetColor(string name) { return Get(name, default(Color)); }
-        public void SetVector(string name, Vector4 value) { props[name] = (Color)value; }
-        public Vector4 GetVector(string name) { return GetColor(name); }
         public void SetTexture(string name, Texture value) { props[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name, null); }
-        public void EnableKeyword(string k) { keywords.Add(k); }
-        public void DisableKeyword(string k) { keywords.Remove(k); }
-        public bool IsKeywordEnabled(string k) { return keywords.Contains(k); }
-        public void CopyPropertiesFromMaterial(Material m) { props = new Dictionary<string, object>(m.props); keywords = new HashSet<string>(m.keywords); }
     }
 
-    public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public class Texture : Object
     {
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-        public TextureWrapMode wrapMode;
-        public FilterMode filterMode = FilterMode.Bilinear;
     }
-    public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
     public sealed class Texture2D : Texture
     {
         internal byte[] data;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        public Texture2D(int width, int height, TextureFormat format, bool mipChain) : this(width, height) { }
-        // Reads the size from PNG or JPEG data and keeps the bytes.
+        // Reads the size from PNG data and keeps the bytes.
         public bool LoadImage(byte[] bytes)
         {
             data = bytes;
@@ -135,40 +108,27 @@ namespace UnityEngine
                 height = (bytes[20] << 24) | (bytes[21] << 16) | (bytes[22] << 8) | bytes[23];
                 return true;
             }
-            for (int i = 2; i + 9 < bytes.Length && bytes[0] == 0xFF && bytes[1] == 0xD8;)
-            {
-                if (bytes[i] != 0xFF) return false;
-                int marker = bytes[i + 1], len = (bytes[i + 2] << 8) | bytes[i + 3];
-                if (marker >= 0xC0 && marker <= 0xC3) { height = (bytes[i + 5] << 8) | bytes[i + 6]; width = (bytes[i + 7] << 8) | bytes[i + 8]; return true; }
-                i += 2 + len;
-            }
             return false;
         }
-        public byte[] EncodeToPNG() { return data; }
-        public void Apply() { }
     }
 
     public sealed class Mesh : Object
     {
-        Vector3[] m_vertices = new Vector3[0], m_normals = new Vector3[0];
+        Vector3[] m_vertices = new Vector3[0];
         Vector2[] m_uv = new Vector2[0], m_uv2 = new Vector2[0];
         int[] m_triangles = new int[0];
-        Color[] m_colors = new Color[0];
         public Mesh() { }
         internal override Object CloneAsset()
         {
-            return new Mesh { name = name, m_vertices = m_vertices, m_normals = m_normals, m_uv = m_uv, m_uv2 = m_uv2, m_triangles = m_triangles, m_colors = m_colors };
+            return new Mesh { name = name, m_vertices = m_vertices, m_uv = m_uv, m_uv2 = m_uv2, m_triangles = m_triangles };
         }
         static T[] Copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
         // Arrays are copied in and out, as Unity does.
         public Vector3[] vertices { get { return Copy(m_vertices); } set { m_vertices = Copy(value); } }
-        public Vector3[] normals { get { return Copy(m_normals); } set { m_normals = Copy(value); } }
         public Vector2[] uv { get { return Copy(m_uv); } set { m_uv = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(m_uv2); } set { m_uv2 = Copy(value); } }
         public int[] triangles { get { return Copy(m_triangles); } set { m_triangles = Copy(value); } }
-        public Color[] colors { get { return Copy(m_colors); } set { m_colors = Copy(value); } }
         public int vertexCount { get { return m_vertices.Length; } }
-        public void Clear() { m_vertices = new Vector3[0]; m_normals = new Vector3[0]; m_uv = new Vector2[0]; m_uv2 = new Vector2[0]; m_triangles = new int[0]; m_colors = new Color[0]; }
     }
 
     public sealed class MeshFilter : Component
@@ -200,7 +160,6 @@ namespace UnityEngine
         public bool enabled = true;
         public int sortingOrder;
         public string sortingLayerName = "Default";
-        public bool isVisible { get { return enabled && gameObject.activeInHierarchy; } }
         public Material sharedMaterial { get { return m_materials.Length > 0 ? m_materials[0] : null; } set { sharedMaterials = new[] { value }; } }
         public Material[] sharedMaterials
         {
@@ -232,14 +191,10 @@ namespace UnityEngine
     public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh;
-        public Transform[] bones = new Transform[0];
-        public Transform rootBone;
     }
 
     public class AnimationClip : Object
     {
-        public float length = 1f, frameRate = 30f;
-        public bool legacy;
         public AnimationClip() { }
         public AnimationClip(string name) { this.name = name; }
     }
@@ -253,14 +208,11 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public RuntimeAnimatorController runtimeAnimatorController;
-        public float speed = 1f;
-        public bool applyRootMotion;
         // Stand-in only: what was played last, on which layer, from which normalized time.
         public string currentState { get; private set; }
         public int currentLayer { get; private set; }
         public float currentNormalizedTime { get; private set; }
         public readonly List<string> playedStates = new List<string>();
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
         public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
         public void Play(string stateName, int layer, float normalizedTime)
@@ -268,16 +220,5 @@ namespace UnityEngine
             currentState = stateName; currentLayer = layer; currentNormalizedTime = normalizedTime;
             playedStates.Add(stateName);
         }
-        public void CrossFade(string stateName, float transitionDuration) { Play(stateName); }
-        public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer); }
-        public void SetTrigger(string name) { parameters[name] = true; }
-        public void ResetTrigger(string name) { parameters.Remove(name); }
-        public void SetBool(string name, bool value) { parameters[name] = value; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
-        public void SetFloat(string name, float value) { parameters[name] = value; }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) && v is int i ? i : 0; }
-        public static int StringToHash(string name) { return name.GetHashCode(); }
     }
 }
