@@ -134,7 +134,7 @@ public abstract class SDKInterface :MonoBehaviour {
 
 	public string GetUserId(string _platformId)
 	{
-		if (!string.IsNullOrEmpty(platformId) && platformId.Length > 0) {
+		if (!string.IsNullOrEmpty(_platformId) && _platformId.Length > 0) {
 			return UserDefault.getInstance().getStringForKey(_platformId);
 		} else {
 			return UserDefault.getInstance().getStringForKey("ILEADSDK_ID");

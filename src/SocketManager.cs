@@ -106,7 +106,7 @@ public  class SocketManager
         {
             if( receiveThread != null && receiveThread.IsAlive )
             { 
-                receiveThread.Abort();
+                receiveThread.Join();
                 receiveThread = null;
             }
             return true;

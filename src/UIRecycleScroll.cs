@@ -243,7 +243,7 @@ public class UIRecycleScroll : MonoBehaviour
             {
                 GameObject cell = m_usedObjectDic["index" + i];
                 if ((m_cellPosDic["beginPos" + i] >= contentDis
-                                && m_cellPosDic["endPos" + i] <= m_ScrollRect.GetComponent<RectTransform>().sizeDelta.y + contentDis))
+                                && m_cellPosDic["endPos" + i] <= (m_direction == Direction.Horizontal ? m_ScrollRect.GetComponent<RectTransform>().sizeDelta.x : m_ScrollRect.GetComponent<RectTransform>().sizeDelta.y) + contentDis))
                 {
                     continue;
                 }
@@ -258,7 +258,7 @@ public class UIRecycleScroll : MonoBehaviour
         {
             //cell不在可视区域就不执行下面的逻辑
             if (((m_cellPosDic["beginPos" + i]) < contentDis
-                             || (m_cellPosDic["endPos" + i]) > m_ScrollRect.GetComponent<RectTransform>().sizeDelta.y + contentDis))
+                             || (m_cellPosDic["endPos" + i]) > (m_direction == Direction.Horizontal ? m_ScrollRect.GetComponent<RectTransform>().sizeDelta.x : m_ScrollRect.GetComponent<RectTransform>().sizeDelta.y) + contentDis))
             {
                 continue;
             }

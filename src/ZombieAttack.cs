@@ -153,6 +153,7 @@ public class ZombieAttack : MonoBehaviour
 		m_isDestoryed = false;
 		isSpawnDeadFx = false;
 		curDistance = 0;
+		dissolve = 2f; dissolveTimer = 0f;
 	}
 
 	/// <summary>

@@ -79,7 +79,7 @@ public class LocalVersion : RemoteVersion
 public class ResmgrNative
 {
 	public static readonly ResmgrNative Instance = new ResmgrNative();
-	static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(60) };
+	HttpClient http;
 
 	public RemoteVersion verRemote;
 	public LocalVersion verLocal;
@@ -96,6 +96,7 @@ public class ResmgrNative
 	public void BeginInit(string url, Action<Exception> onChecked, List<string> groups, int taskCount, bool checkFiles)
 	{
 		this.url = url;
+		http = new HttpClient { Timeout = TimeSpan.FromSeconds(60) }; // per check, so the proxy setting of the time applies
 		maxTasks = Math.Max(1, taskCount);
 		root = Application.persistentDataPath + "/res/";
 		verLocal = new LocalVersion { path = root + "ver.txt" };

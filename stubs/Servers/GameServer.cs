@@ -1,6 +1,7 @@
 // Stand-in for the game server: TCP on 127.0.0.1 in the CommandPackage/CommandMessage framing
 // (package: total length, command count, commands; command: 24-byte head, then the body).
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
@@ -20,6 +21,8 @@ namespace Servers
         readonly Random rnd = new Random();
         readonly Timer heartbeat;
         public readonly int Port;
+        /// <summary>Every command received, in order (a copy, read position at the body).</summary>
+        public readonly ConcurrentQueue<CommandMessage> Received = new ConcurrentQueue<CommandMessage>();
 
         /// <summary>A heartbeat (command 0, action 0) goes to every client each heartbeatSeconds; 0 sends none.</summary>
         public StandInGameServer(int port, double heartbeatSeconds)
@@ -120,6 +123,7 @@ namespace Servers
         {
             ushort cmd = msg.Cmd(), action = msg.Action();
             Console.WriteLine("TCP recv 0x{0:X4}/0x{1:X2} ({2} body bytes)", cmd, action, msg.GetCmd());
+            Received.Enqueue(msg.Copy());
             if (cmd == 0 && action == 0) return;
             if (cmd == 0x1101 && action == 0x01)
             {

@@ -67,7 +67,9 @@ namespace UnityEngine
 
         public static void Reset()
         {
-            foreach (var go in World.objects.ToArray()) if (go.transform.m_parent == null) World.DestroyNow(go);
+            // Again while OnDestroy made new objects (e.g. a singleton's Instance), so none outlives the reset.
+            for (int pass = 0; pass < 5 && World.objects.Count > 0; pass++)
+                foreach (var go in World.objects.ToArray()) if (go.transform.m_parent == null) World.DestroyNow(go);
             World.objects.Clear(); World.behaviours.Clear(); World.pendingDestroy.Clear();
             World.activeScene = "Launcher";
             Coroutines.all.Clear(); Coroutines.timers.Clear();
@@ -130,8 +132,12 @@ namespace UnityEngine
         public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && !buttons[button] && prevButtons[button]; }
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0f; }
 
-        // Stand-in only: what the device reports. Values stay until set again.
-        public static void SetTouches(params Touch[] touches) { m_touches = touches == null ? new Touch[0] : (Touch[])touches.Clone(); }
+        // Stand-in only: what the device reports. Values stay until set again. As on a device, the mouse position follows the first touch.
+        public static void SetTouches(params Touch[] touches)
+        {
+            m_touches = touches == null ? new Touch[0] : (Touch[])touches.Clone();
+            if (m_touches.Length > 0) mousePosition = m_touches[0].position;
+        }
         public static void SetMouseButton(int button, bool down) { buttons[button] = down; }
         public static void SetAxis(string name, float value) { axes[name] = value; }
 
