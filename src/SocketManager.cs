@@ -118,7 +118,7 @@ public  class SocketManager
         }
         finally
         {
-            // The socket is shut down in finally, so it closes even if aborting the thread throws.
+            // The socket is shut down in finally, so it closes even if stopping the thread throws.
             if (clientSocket != null && clientSocket.Connected)
             {
                 clientSocket.Shutdown(SocketShutdown.Both);
@@ -272,8 +272,8 @@ public  class SocketManager
             return false;
         }
         Debug.LogError("_needRetryConnect " + _tryConnectCount);
-        _ReConnect();
         _tryConnectCount++;
+        _ReConnect();
         return true;
     }
 

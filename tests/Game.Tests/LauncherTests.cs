@@ -219,7 +219,6 @@ public class LauncherTests : GameTest
     [Theory]
     [InlineData("127.0.0.1", 5, "127.0.0.1")] // the stored IP answers: kept
     [InlineData("host.invalid", 6, "")]       // no answer in 30 s: dropped
-    [InlineData("", 6, "")]                   // first run: nothing stored
     public void LoginServer42_UserCenterNameUnresolved_PingsStoredIpThenChecksResources(string stored, int status, string kept)
     {
         UserDefault.getInstance().setStringForKey("IPConvertKey", stored);

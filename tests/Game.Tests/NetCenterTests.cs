@@ -51,7 +51,7 @@ public class NetCenterTests : GameTest
     static CommandMessage Next()
     {
         CommandMessage m = null;
-        Until(() => (m = Nc.getCmdLua()) != null, 10);
+        Until(() => { Nc.popReceivedNetCmd(out m); return m != null; }, 10);
         return m;
     }
 
