@@ -9,23 +9,22 @@ namespace Facebook.Unity
 	public delegate void InitDelegate();
 	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET }
 
 	public interface IResult
 	{
 		string Error { get; }
 		IDictionary<string, object> ResultDictionary { get; }
 		string RawResult { get; }
-		bool Cancelled { get; }
 	}
 
-	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+	public interface ILoginResult : IResult { }
 	public interface IGraphResult : IResult { }
 
 	public class AccessToken
 	{
-		public static AccessToken CurrentAccessToken { get; private set; }
-		public string UserId { get; private set; }
+		public static AccessToken CurrentAccessToken { get; }
+		public string UserId { get; }
 	}
 
 	class Result : ILoginResult, IGraphResult
@@ -33,7 +32,6 @@ namespace Facebook.Unity
 		public string Error { get; set; }
 		public string RawResult { get; set; }
 		public bool Cancelled { get; set; }
-		public AccessToken AccessToken { get { return null; } }
 		public IDictionary<string, object> ResultDictionary { get { return MiniJSON.Json.Deserialize(RawResult) as Dictionary<string, object>; } }
 	}
 

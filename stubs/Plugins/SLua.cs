@@ -27,8 +27,7 @@ namespace SLua
 		public LuaBinderAttribute(int order) { this.order = order; }
 	}
 
-	/// <summary>LSF_BASIC: the [LuaBinder] bindings (always run); LSF_EXTEND: the engine's namespaces as globals
-	/// (UnityEngine.GameObject, UnityEngine.UI.Text, ... resolved by name on first use).</summary>
+	/// <summary>LSF_BASIC: the [LuaBinder] bindings (always run); LSF_EXTEND: accepted, adds nothing here.</summary>
 	[Flags]
 	public enum LuaSvrFlag { LSF_BASIC = 1, LSF_EXTEND = 2 }
 
@@ -40,8 +39,6 @@ namespace SLua
 
 		public void init(Action<int> tick, Action complete, LuaSvrFlag flag = LuaSvrFlag.LSF_BASIC)
 		{
-			if ((flag & LuaSvrFlag.LSF_EXTEND) != 0)
-				mainState.script.Globals["UnityEngine"] = mainState.Namespace("UnityEngine.");
 			var binders = from a in AppDomain.CurrentDomain.GetAssemblies()
 				where a.GetReferencedAssemblies().Any(n => n.Name == "Plugins")
 				from t in a.GetTypes()
@@ -149,20 +146,6 @@ namespace SLua
 				case DataType.UserData: return v.UserData.Object;
 				default: return null;
 			}
-		}
-
-		/// <summary>A table whose missing keys resolve to the public type prefix+key, or to a deeper namespace.</summary>
-		internal Table Namespace(string prefix)
-		{
-			var t = new Table(script) { MetaTable = new Table(script) };
-			t.MetaTable["__index"] = (Func<Table, string, DynValue>)((self, k) =>
-			{
-				Type ty = LuaObject.FindType(prefix + k);
-				DynValue v = ty != null ? LuaObject.Static(ty) : DynValue.NewTable(Namespace(prefix + k + "."));
-				self.Set(k, v);
-				return v;
-			});
-			return t;
 		}
 
 		/// <summary>require(name) loads the module's bytes through loaderDelegate.</summary>

@@ -61,7 +61,6 @@ namespace UnityEngine
         {
             foreach (var mb in World.behaviours.ToArray()) if (!mb.destroyed && mb.gameObject.activeInHierarchy) Messages.Send(mb, message, args);
         }
-        public static void SendApplicationPause(bool paused) { SendAll("OnApplicationPause", new object[] { paused }); }
         public static void SendApplicationFocus(bool focus) { SendAll("OnApplicationFocus", new object[] { focus }); }
         public static void SendApplicationQuit() { SendAll("OnApplicationQuit", null); }
 
@@ -104,12 +103,11 @@ namespace UnityEngine
         }
     }
 
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Moved, Stationary, Ended }
     public struct Touch
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
         public TouchPhase phase { get; set; }
     }
 
@@ -127,9 +125,6 @@ namespace UnityEngine
             if (index < 0 || index >= m_touches.Length) throw new ArgumentException("Index out of bounds.");
             return m_touches[index];
         }
-        public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && buttons[button]; }
-        public static bool GetMouseButtonDown(int button) { return GetMouseButton(button) && !prevButtons[button]; }
-        public static bool GetMouseButtonUp(int button) { return button >= 0 && button < 3 && !buttons[button] && prevButtons[button]; }
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out var v) ? v : 0f; }
 
         // Stand-in only: what the device reports. Values stay until set again. As on a device, the mouse position follows the first touch.
@@ -167,7 +162,7 @@ namespace UnityEngine
         }
     }
 
-    public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Ignore = 11, Used = 12 }
+    public enum EventType { MouseDown = 0, MouseUp = 1, MouseDrag = 3, Repaint = 7 }
     public sealed class Event
     {
         public static Event current { get; set; }
@@ -175,7 +170,6 @@ namespace UnityEngine
         public Vector2 mousePosition { get; set; }
         public Vector2 delta { get; set; }
         public int button { get; set; }
-        public void Use() { type = EventType.Used; }
     }
 
     public struct Resolution
@@ -194,13 +188,9 @@ namespace UnityEngine
 
     public enum SystemLanguage
     {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French,
-        German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese,
-        Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
-        ChineseTraditional, Unknown, Hugarian = 18
+        Arabic = 1, English = 10
     }
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
+    public enum NetworkReachability { ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
     enum LogType { Error, Warning, Log, Exception }
 
     public static class Application
@@ -223,10 +213,7 @@ namespace UnityEngine
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying { get { return true; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
-        public static void Quit() { Debug.Log("Application.Quit"); }
         internal static void Reset()
         {
             m_persistent = null; version = "1.0.0"; systemLanguage = SystemLanguage.English; targetFrameRate = -1;
@@ -290,13 +277,9 @@ namespace UnityEngine
         static void Set(string key, char type, string value) { lock (typeof(PlayerPrefs)) { Data[key] = new KeyValuePair<char, string>(type, value); Save(); } }
         static string Get(string key, char type) { lock (typeof(PlayerPrefs)) return Data.TryGetValue(key, out var v) && v.Key == type ? v.Value : null; }
         public static void SetInt(string key, int value) { Set(key, 'i', value.ToString(System.Globalization.CultureInfo.InvariantCulture)); }
-        public static void SetFloat(string key, float value) { Set(key, 'f', value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
         public static void SetString(string key, string value) { Set(key, 's', value ?? ""); }
         public static int GetInt(string key, int defaultValue = 0) { var s = Get(key, 'i'); return s == null ? defaultValue : int.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
-        public static float GetFloat(string key, float defaultValue = 0f) { var s = Get(key, 'f'); return s == null ? defaultValue : float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
         public static string GetString(string key, string defaultValue = "") { return Get(key, 's') ?? defaultValue; }
-        public static bool HasKey(string key) { lock (typeof(PlayerPrefs)) return Data.ContainsKey(key); }
-        public static void DeleteKey(string key) { lock (typeof(PlayerPrefs)) { Data.Remove(key); Save(); } }
         public static void Save()
         {
             lock (typeof(PlayerPrefs))
@@ -341,7 +324,6 @@ namespace UnityEngine
         }
         public bool isDone { get { return m_done; } }
         public int time { get { return m_done ? m_time : -1; } }
-        public void DestroyPing() { }
     }
 }
 
@@ -369,13 +351,12 @@ namespace UnityEngine.SceneManagement
             pending.Add(new KeyValuePair<string, AsyncOperation>(sceneName, op));
             return op;
         }
-        // At the start of the next frame: the load finishes (held at progress 0.9 while allowSceneActivation is false).
+        // At the start of the next frame: the load finishes.
         internal static void CompleteLoads()
         {
             foreach (var kv in pending.ToArray())
             {
                 var op = kv.Value;
-                if (!op.allowSceneActivation) { op.progress = 0.9f; continue; }
                 pending.Remove(kv);
                 LoadScene(kv.Key);
                 op.Complete();

@@ -40,14 +40,12 @@ namespace UnityEngine
         }
         public void StopCoroutine(IEnumerator routine) { foreach (var c in Coroutines.all) if (c.owner == (object)this && c.root == routine) c.done = true; }
         public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-        public void StopAllCoroutines() { Coroutines.StopAll(this); }
 
         public void Invoke(string methodName, float time) { InvokeRepeating(methodName, time, 0f); }
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Coroutines.timers.Add(new Coroutines.Timer { owner = this, method = methodName, next = Time.time + time, rate = repeatRate });
         }
-        public void CancelInvoke() { Coroutines.timers.RemoveAll(t => t.owner == this); }
         public void CancelInvoke(string methodName) { Coroutines.timers.RemoveAll(t => t.owner == this && t.method == methodName); }
     }
 
@@ -69,7 +67,6 @@ namespace UnityEngine
         bool m_done;
         public bool isDone { get { return m_done; } }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
         internal void Complete() { m_done = true; progress = 1f; }
     }
 

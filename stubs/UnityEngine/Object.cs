@@ -26,16 +26,11 @@ namespace UnityEngine
         public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
         public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false); }
-        public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false); }
-        public static Object Instantiate(Object original, Transform parent, bool worldPositionStays) { return Cloner.Clone(original, parent, worldPositionStays); }
         public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false); }
-        public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false); }
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays); }
         // Values other than GameObjects/components (Material, Mesh, TextAsset...) are copied member by member.
         internal virtual Object CloneAsset() { var o = (Object)MemberwiseClone(); o.destroyed = false; return o; }
 
         public static void Destroy(Object obj) { if (obj) World.pendingDestroy.Add(obj); }
-        public static void DestroyImmediate(Object obj) { World.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target is GameObject g ? g : (target as Component)?.gameObject;
@@ -66,9 +61,7 @@ namespace UnityEngine
         public override string name { get { return m_go != null ? m_go.name : base.name; } set { if (m_go != null) m_go.name = value; } }
         public string tag { get { return m_go.tag; } set { m_go.tag = value; } }
         public T GetComponent<T>() { return m_go.GetComponent<T>(); }
-        public Component GetComponent(Type t) { return m_go.GetComponent(t); }
         public T GetComponentInChildren<T>() { return m_go.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return m_go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return m_go.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_go.GetComponentsInChildren<T>(includeInactive); }
         public T GetComponentInParent<T>() { return m_go.GetComponentInParent<T>(); }
@@ -114,7 +107,6 @@ namespace UnityEngine
         internal void Attach(Component c) { c.m_go = this; components.Add(c); if (c is MonoBehaviour mb && !isAsset) World.behaviours.Add(mb); }
 
         public Transform transform { get { return m_transform; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return m_active; } }
         public bool activeInHierarchy { get { return m_active && (m_transform.m_parent == null || m_transform.m_parent.gameObject.activeInHierarchy); } }
         public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
@@ -186,7 +178,6 @@ namespace UnityEngine
             return null;
         }
         public static GameObject FindWithTag(string tag) { return FindGameObjectsWithTag(tag).FirstOrDefault(); }
-        public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
             return World.objects.Where(g => !g.destroyed && g.tag == tag && g.activeInHierarchy).ToArray();
@@ -201,7 +192,7 @@ namespace UnityEngine
     public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
     [AttributeUsage(AttributeTargets.Class)]
-    public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } public AddComponentMenu(string menuName, int order) { } }
+    public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 
     // Clones a GameObject hierarchy the way Unity's Instantiate does: new components, serialized field values copied,
     // references into the cloned hierarchy remapped to the clones.

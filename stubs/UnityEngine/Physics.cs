@@ -65,7 +65,7 @@ namespace UnityEngine
 
     public static class Physics
     {
-        public const int DefaultRaycastLayers = ~4, AllLayers = -1, IgnoreRaycastLayer = 4;
+        public const int DefaultRaycastLayers = ~4;
         internal static IEnumerable<Collider> Colliders()
         {
             foreach (var go in World.objects.ToArray())
@@ -84,10 +84,6 @@ namespace UnityEngine
             var all = RaycastAll(ray, maxDistance, layerMask);
             hitInfo = all.FirstOrDefault();
             return all.Length > 0;
-        }
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-        {
-            return Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
         }
 
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
@@ -124,8 +120,8 @@ namespace UnityEngine
     [Flags]
     public enum RigidbodyConstraints
     {
-        None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-        FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+        FreezePositionY = 4, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
+        FreezeRotation = 112
     }
     public sealed class Rigidbody : Component
     {
@@ -140,8 +136,6 @@ namespace UnityEngine
     {
         public CharacterController controller { get; internal set; }
         public Collider collider { get; internal set; }
-        public GameObject gameObject { get { return collider.gameObject; } }
-        public Transform transform { get { return collider.transform; } }
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
         public Vector3 moveDirection { get; internal set; }

@@ -12,7 +12,6 @@ namespace UnityEngine
         // Stand-in only: every call that reached the Java side, as "method(arg, arg)".
         public static readonly List<string> Calls = new List<string>();
         protected string className;
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; Record("new " + className, args); }
         protected AndroidJavaObject(string className, bool quiet) { this.className = className; }
         void Record(string method, object[] args)
         {
@@ -28,12 +27,7 @@ namespace UnityEngine
         }
         public void Call(string methodName, params object[] args) { Record(methodName, args); }
         public T Call<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
-        public void CallStatic(string methodName, params object[] args) { Record(methodName, args); }
-        public T CallStatic<T>(string methodName, params object[] args) { Record(methodName, args); return Answer<T>(methodName); }
-        public T Get<T>(string fieldName) { return Answer<T>(fieldName); }
         public T GetStatic<T>(string fieldName) { return Answer<T>(fieldName); }
-        public void Set<T>(string fieldName, T value) { Record("set " + fieldName, new object[] { value }); }
-        public void SetStatic<T>(string fieldName, T value) { Record("set " + fieldName, new object[] { value }); }
         public void Dispose() { }
     }
     public class AndroidJavaClass : AndroidJavaObject
@@ -43,7 +37,7 @@ namespace UnityEngine
 
     public static class Social
     {
-        public static ISocialPlatform Active { get; set; } = new Local();
+        public static ISocialPlatform Active { get; } = new Local();
         public static ILocalUser localUser { get { return Active.localUser; } }
         class Local : ISocialPlatform
         {
@@ -54,32 +48,23 @@ namespace UnityEngine
         {
             public string id { get { return ""; } }
             public string userName { get { return ""; } }
-            public bool isFriend { get { return false; } }
-            public UserState state { get { return UserState.Offline; } }
             public bool authenticated { get { return false; } }
-            public bool underage { get { return false; } }
             public void Authenticate(Action<bool> callback) { callback?.Invoke(false); }
-            public void Authenticate(Action<bool, string> callback) { callback?.Invoke(false, "not signed in"); }
         }
     }
 }
 
 namespace UnityEngine.SocialPlatforms
 {
-    public enum UserState { Online, OnlineAndAway, OnlineAndBusy, Offline, Playing }
     public interface IUserProfile
     {
         string userName { get; }
         string id { get; }
-        bool isFriend { get; }
-        UserState state { get; }
     }
     public interface ILocalUser : IUserProfile
     {
         void Authenticate(Action<bool> callback);
-        void Authenticate(Action<bool, string> callback);
         bool authenticated { get; }
-        bool underage { get; }
     }
     public interface ISocialPlatform
     {

@@ -9,7 +9,7 @@ namespace UnityEngine
 
     public sealed class Camera : Behaviour
     {
-        public float fieldOfView = 60f, nearClipPlane = 0.3f, farClipPlane = 1000f, orthographicSize = 5f;
+        public float fieldOfView = 60f, nearClipPlane = 0.3f, orthographicSize = 5f;
         public bool orthographic;
         public Rect rect = new Rect(0, 0, 1, 1);
         static IEnumerable<Camera> Live()
@@ -83,7 +83,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { props[name] = value; }
         public float GetFloat(string name) { return props.TryGetValue(name, out var v) ? Convert.ToSingle(v is Color c ? c.r : v is Texture ? 0 : v ?? 0f) : 0f; }
         public void SetColor(string name, Color value) { props[name] = value; }
-        public Color GetColor(string name) { return Get(name, default(Color)); }
         public void SetTexture(string name, Texture value) { props[name] = value; }
         public Texture GetTexture(string name) { return Get<Texture>(name, null); }
     }
@@ -115,20 +114,16 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         Vector3[] m_vertices = new Vector3[0];
-        Vector2[] m_uv = new Vector2[0], m_uv2 = new Vector2[0];
-        int[] m_triangles = new int[0];
+        Vector2[] m_uv2 = new Vector2[0];
         public Mesh() { }
         internal override Object CloneAsset()
         {
-            return new Mesh { name = name, m_vertices = m_vertices, m_uv = m_uv, m_uv2 = m_uv2, m_triangles = m_triangles };
+            return new Mesh { name = name, m_vertices = m_vertices, m_uv2 = m_uv2 };
         }
         static T[] Copy<T>(T[] a) { return a == null ? new T[0] : (T[])a.Clone(); }
         // Arrays are copied in and out, as Unity does.
         public Vector3[] vertices { get { return Copy(m_vertices); } set { m_vertices = Copy(value); } }
-        public Vector2[] uv { get { return Copy(m_uv); } set { m_uv = Copy(value); } }
         public Vector2[] uv2 { get { return Copy(m_uv2); } set { m_uv2 = Copy(value); } }
-        public int[] triangles { get { return Copy(m_triangles); } set { m_triangles = Copy(value); } }
-        public int vertexCount { get { return m_vertices.Length; } }
     }
 
     public sealed class MeshFilter : Component
@@ -158,8 +153,6 @@ namespace UnityEngine
         internal Material[] m_materials = new Material[0];
         HashSet<Material> owned = new HashSet<Material>();
         public bool enabled = true;
-        public int sortingOrder;
-        public string sortingLayerName = "Default";
         public Material sharedMaterial { get { return m_materials.Length > 0 ? m_materials[0] : null; } set { sharedMaterials = new[] { value }; } }
         public Material[] sharedMaterials
         {
@@ -184,7 +177,6 @@ namespace UnityEngine
                     }
                 return (Material[])m_materials.Clone();
             }
-            set { m_materials = (Material[])(value ?? new Material[0]).Clone(); foreach (var m in m_materials) owned.Add(m); }
         }
     }
     public sealed class MeshRenderer : Renderer { }
@@ -195,14 +187,12 @@ namespace UnityEngine
 
     public class AnimationClip : Object
     {
-        public AnimationClip() { }
         public AnimationClip(string name) { this.name = name; }
     }
     public class RuntimeAnimatorController : Object
     {
         public AnimationClip[] clips = new AnimationClip[0];
         public AnimationClip[] animationClips { get { return (AnimationClip[])clips.Clone(); } }
-        public RuntimeAnimatorController() { }
         public RuntimeAnimatorController(params string[] clipNames) { clips = clipNames.Select(n => new AnimationClip(n)).ToArray(); }
     }
     public class Animator : Behaviour
@@ -214,7 +204,6 @@ namespace UnityEngine
         public float currentNormalizedTime { get; private set; }
         public readonly List<string> playedStates = new List<string>();
         public void Play(string stateName) { Play(stateName, -1, float.NegativeInfinity); }
-        public void Play(string stateName, int layer) { Play(stateName, layer, float.NegativeInfinity); }
         public void Play(string stateName, int layer, float normalizedTime)
         {
             currentState = stateName; currentLayer = layer; currentNormalizedTime = normalizedTime;

@@ -37,6 +37,7 @@ public abstract class GameTest : IDisposable
 
     public virtual void Dispose()
     {
+        EngineHost.SendApplicationQuit();   // as the program ends: AppEngine leaves the static event hub
         EngineHost.Reset();
         try { Directory.Delete(DataDir, true); } catch (IOException) { } catch (UnauthorizedAccessException) { }
     }

@@ -35,7 +35,6 @@ public class LauncherTests : GameTest
 
     public override void Dispose()
     {
-        EngineHost.SendApplicationQuit();
         Console.SetOut(stdout);
         Console.SetError(stderr);
         if (cdn != null) cdn.Stop();

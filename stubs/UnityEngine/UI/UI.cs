@@ -6,12 +6,10 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+    public enum TextAnchor { UpperLeft, UpperRight = 2, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerRight = 8 }
 
     public sealed class Canvas : Behaviour
     {
-        public RenderMode renderMode { get; set; }
         public bool overrideSorting { get; set; }
         public int sortingOrder { get; set; }
     }
@@ -24,8 +22,7 @@ namespace UnityEngine.UI
         static readonly List<Graphic> enabledGraphics = new List<Graphic>();
         internal static Graphic[] Enabled() { enabledGraphics.RemoveAll(g => g == null); return enabledGraphics.ToArray(); }
 
-        public virtual Color color { get; set; } = Color.white;
-        public virtual bool raycastTarget { get; set; } = true;
+        public virtual bool raycastTarget { get; } = true;
         public RectTransform rectTransform { get { return transform as RectTransform; } }
         protected override void OnEnable() { enabledGraphics.Add(this); }
         protected override void OnDisable() { enabledGraphics.Remove(this); }
@@ -38,7 +35,6 @@ namespace UnityEngine.UI
         string m_Text = "";
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
         public TextAnchor alignment { get; set; } = TextAnchor.UpperLeft;
-        public int fontSize { get; set; } = 14;
     }
 
     public class Image : MaskableGraphic { }
@@ -48,38 +44,34 @@ namespace UnityEngine.UI
 
     public class Selectable : UIBehaviour
     {
-        public bool interactable { get; set; } = true;
+        public bool interactable { get; } = true;
         public virtual bool IsInteractable() { return interactable; }
     }
 
-    public class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable
     {
         [Serializable] public class ButtonClickedEvent : UnityEvent { }
-        public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
-        public virtual void OnPointerClick(PointerEventData eventData) { if (IsActive() && IsInteractable()) onClick.Invoke(); }
+        public ButtonClickedEvent onClick { get; } = new ButtonClickedEvent();
     }
 
     public class Slider : Selectable
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         float m_Min, m_Max = 1, m_Value;
-        bool m_Whole;
-        public SliderEvent onValueChanged { get; set; } = new SliderEvent();
+        public SliderEvent onValueChanged { get; } = new SliderEvent();
         public float minValue { get { return m_Min; } set { if (m_Min != value) { m_Min = value; Set(m_Value); } } }
         public float maxValue { get { return m_Max; } set { if (m_Max != value) { m_Max = value; Set(m_Value); } } }
-        public bool wholeNumbers { get { return m_Whole; } set { if (m_Whole != value) { m_Whole = value; Set(m_Value); } } }
-        public virtual float value { get { return m_Whole ? (float)Math.Round(m_Value) : m_Value; } set { Set(value); } }
+        public virtual float value { get { return m_Value; } set { Set(value); } }
         void Set(float input)
         {
             float v = Math.Clamp(input, Math.Min(m_Min, m_Max), Math.Max(m_Min, m_Max));
-            if (m_Whole) v = (float)Math.Round(v);
             if (v == m_Value) return;
             m_Value = v;
             onValueChanged.Invoke(v);
         }
     }
 
-    public class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable
     {
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         public ToggleEvent onValueChanged = new ToggleEvent();
@@ -138,7 +130,6 @@ namespace UnityEngine.UI
         public void UnregisterToggle(Toggle toggle) { m_Toggles.Remove(toggle); }
         public void RegisterToggle(Toggle toggle) { if (!m_Toggles.Contains(toggle)) m_Toggles.Add(toggle); }
         public bool AnyTogglesOn() { return m_Toggles.Exists(t => t.isOn); }
-        public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.FindAll(t => t.isOn); }
     }
 
     /// <summary>
@@ -152,21 +143,19 @@ namespace UnityEngine.UI
     {
         [Serializable] public class ScrollRectEvent : UnityEvent<Vector2> { }
         public RectTransform content { get; set; }
-        public RectTransform viewport { get; set; }
+        public RectTransform viewport { get; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;
-        public ScrollRectEvent onValueChanged { get; set; } = new ScrollRectEvent();
+        public ScrollRectEvent onValueChanged { get; } = new ScrollRectEvent();
         Vector3 m_PrevPosition, m_PrevSize, m_PrevViewSize;
         bool m_HasPrev;
 
         RectTransform viewRect { get { return viewport != null ? viewport : transform as RectTransform; } }
 
         public float horizontalNormalizedPosition { get { return GetNormalized(0); } set { SetNormalized(value, 0); } }
-        public float verticalNormalizedPosition { get { return GetNormalized(1); } set { SetNormalized(value, 1); } }
         public Vector2 normalizedPosition
         {
             get { return new Vector2(GetNormalized(0), GetNormalized(1)); }
-            set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
         }
 
         void Bounds(int axis, out float viewMin, out float viewSize, out float contentMin, out float contentSize)
@@ -206,14 +195,10 @@ namespace UnityEngine.UI
             if (moved) onValueChanged.Invoke(normalizedPosition);
         }
 
-        public virtual void OnBeginDrag(PointerEventData eventData) { }
-
         public virtual void OnDrag(PointerEventData eventData)
         {
             if (!IsActive() || content == null) return;
             content.position += new Vector3(horizontal ? eventData.delta.x : 0, vertical ? eventData.delta.y : 0, 0);
         }
-
-        public virtual void OnEndDrag(PointerEventData eventData) { }
     }
 }
