@@ -10,7 +10,8 @@ namespace Servers
     {
         public StandInHttpServer Http;
         public StandInGameServer Game;
-        public int HttpPort, TcpPort;
+        public int HttpPort { get { return Http.Port; } }
+        public int TcpPort { get { return Game.Port; } }
 
         /// <summary>Port 0 picks a free port; the ports taken are in HttpPort and TcpPort.</summary>
         public static StandInServers Start(int httpPort, int tcpPort, string cdnRoot, double heartbeatSeconds = 5)
@@ -18,8 +19,6 @@ namespace Servers
             StandInServers s = new StandInServers();
             s.Http = new StandInHttpServer(httpPort, cdnRoot);
             s.Game = new StandInGameServer(tcpPort, heartbeatSeconds);
-            s.HttpPort = s.Http.Port;
-            s.TcpPort = s.Game.Port;
             return s;
         }
 

@@ -23,7 +23,7 @@ namespace UnityEngine
             Time.m_delta = FrameTime * Time.timeScale;
             Time.time += Time.m_delta;
             SceneManagement.SceneManager.CompleteLoads();
-            foreach (var mb in World.Live()) if (!mb.started && !mb.destroyed && mb.isActiveAndEnabled) { mb.started = true; Messages.Send(mb, "Start"); }
+            foreach (var mb in World.Live()) if (!mb.started) { mb.started = true; Messages.Send(mb, "Start"); }
             fixedAcc += Time.m_delta;
             while (fixedAcc >= Time.fixedDeltaTime - 1e-6f && Time.fixedDeltaTime > 0)
             {
@@ -31,13 +31,13 @@ namespace UnityEngine
                 foreach (var mb in World.Live()) if (mb.started) Messages.Send(mb, "FixedUpdate");
                 Time.inFixed = false;
             }
-            foreach (var mb in World.Live()) if (mb.started && !mb.destroyed && mb.isActiveAndEnabled) Messages.Send(mb, "Update");
+            foreach (var mb in World.Live()) if (mb.started) Messages.Send(mb, "Update");
             Coroutines.TickTimers();
             Coroutines.Tick(false);
             Physics.CheckTriggers();
-            foreach (var mb in World.Live()) if (mb.started && !mb.destroyed && mb.isActiveAndEnabled) Messages.Send(mb, "LateUpdate");
+            foreach (var mb in World.Live()) if (mb.started) Messages.Send(mb, "LateUpdate");
             Event.current = Input.MakeGuiEvent();
-            foreach (var mb in World.Live()) if (!mb.destroyed && mb.isActiveAndEnabled && Messages.Has(mb, "OnGUI")) Messages.Send(mb, "OnGUI");
+            foreach (var mb in World.Live()) Messages.Send(mb, "OnGUI");
             Coroutines.Tick(true);
             World.FlushDestroys();
             Input.EndFrame();
@@ -77,10 +77,7 @@ namespace UnityEngine
             FrameTime = 1f / 30f; fixedAcc = 0;
             Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); PlayerPrefs.cache = null;
             Event.current = null;
-            var es = typeof(EngineHost).Assembly.GetType("UnityEngine.EventSystems.EventSystem");
-            var cur = es?.GetProperty("current", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
-            if (cur != null && cur.CanWrite) cur.SetValue(null, null);
-            else es?.GetField("current", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic)?.SetValue(null, null);
+            EventSystems.EventSystem.current = null;
         }
     }
 

@@ -86,7 +86,6 @@ namespace UnityEngine
                 return r;
             }
         }
-        internal static bool Has(MonoBehaviour mb, string name, int argc = 0) { return Find(mb.GetType(), name, argc) != null; }
         internal static object Send(MonoBehaviour mb, string name, object[] args = null)
         {
             var m = Find(mb.GetType(), name, args == null ? 0 : args.Length);
@@ -181,10 +180,12 @@ namespace UnityEngine
         internal static void Disable(Behaviour b) { if (b is MonoBehaviour mb && mb.awoken) Messages.Send(mb, "OnDisable"); }
 
         static void Tree(GameObject go, List<GameObject> into) { into.Add(go); foreach (var c in go.transform.children) Tree(c.gameObject, into); }
+        // The object and everything below it, depth first, parents before children.
+        internal static List<GameObject> Tree(GameObject root) { var list = new List<GameObject>(); Tree(root, list); return list; }
         // Runs a change of active state (SetActive, SetParent) and raises Awake/OnEnable/OnDisable where activeInHierarchy changed.
         internal static void ChangeActive(GameObject root, Action mutate)
         {
-            var list = new List<GameObject>(); Tree(root, list);
+            var list = Tree(root);
             var before = list.Select(g => g.activeInHierarchy).ToArray();
             mutate();
             if (root.isAsset) return;
@@ -202,8 +203,7 @@ namespace UnityEngine
         }
         internal static void ActivateTree(GameObject root)
         {
-            var list = new List<GameObject>(); Tree(root, list);
-            foreach (var go in list)
+            foreach (var go in Tree(root))
                 if (go.activeInHierarchy) foreach (var c in go.components.ToArray()) Activate(c);
         }
         internal static void DestroyNow(Object o)
@@ -211,7 +211,7 @@ namespace UnityEngine
             if ((object)o == null || o.destroyed) return;
             if (o is GameObject go)
             {
-                var list = new List<GameObject>(); Tree(go, list);
+                var list = Tree(go);
                 foreach (var g in list)
                     if (g.activeInHierarchy && !g.isAsset)
                         foreach (var c in g.components.ToArray()) if (c is MonoBehaviour mb && mb.m_enabled && mb.awoken) Disable(mb);

@@ -42,7 +42,7 @@ namespace UnityEngine
         public static Object[] FindObjectsOfType(Type type)
         {
             var r = new List<Object>();
-            foreach (var go in World.objects.ToArray())
+            foreach (var go in World.objects)
             {
                 if (!go.activeInHierarchy) continue;
                 if (type.IsInstanceOfType(go)) r.Add(go);
@@ -141,14 +141,10 @@ namespace UnityEngine
         public T[] GetComponentsInChildren<T>(bool includeInactive)
         {
             var r = new List<T>();
-            Collect(this, includeInactive, r);
+            foreach (var go in World.Tree(this))
+                if (includeInactive || go.activeInHierarchy)
+                    foreach (var c in go.components) if (c is T t && !c.destroyed) r.Add(t);
             return r.ToArray();
-        }
-        static void Collect<T>(GameObject go, bool inactive, List<T> r)
-        {
-            if (!inactive && !go.activeInHierarchy) return;
-            foreach (var c in go.components) if (c is T t && !c.destroyed) r.Add(t);
-            foreach (var ch in go.m_transform.children.ToArray()) Collect(ch.gameObject, inactive, r);
         }
         public T GetComponentInParent<T>() { var a = GetComponentsInParent<T>(); return a.Length > 0 ? a[0] : default(T); }
         public T[] GetComponentsInParent<T>(bool includeInactive = false)
@@ -167,7 +163,7 @@ namespace UnityEngine
             bool rooted = name.StartsWith("/");
             var parts = name.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length == 0) return null;
-            foreach (var go in World.objects.ToArray())
+            foreach (var go in World.objects)
             {
                 if (go.destroyed || go.name != parts[parts.Length - 1] || !go.activeInHierarchy) continue;
                 var t = go.m_transform; bool ok = true;

@@ -24,7 +24,6 @@ namespace UnityEngine
             }
             return true;
         }
-        internal bool Live { get { return enabled && !destroyed && gameObject != null && !gameObject.destroyed && gameObject.activeInHierarchy && !gameObject.isAsset; } }
         public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
         {
             hitInfo = default(RaycastHit);
@@ -66,12 +65,7 @@ namespace UnityEngine
     public static class Physics
     {
         public const int DefaultRaycastLayers = ~4;
-        internal static IEnumerable<Collider> Colliders()
-        {
-            foreach (var go in World.objects.ToArray())
-                if (go.activeInHierarchy && !go.destroyed)
-                    foreach (var c in go.components) if (c is Collider col && col.Live) yield return col;
-        }
+        internal static IEnumerable<Collider> Colliders() { return Object.FindObjectsOfType<Collider>().Where(c => c.enabled); }
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
         {
             var r = new List<RaycastHit>();
@@ -88,10 +82,10 @@ namespace UnityEngine
 
         static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
         internal static void ResetState() { touching.Clear(); }
-        static bool Overlap(Collider a, Collider b)
+        static bool Overlap((bool has, Vector3 min, Vector3 max) a, (bool has, Vector3 min, Vector3 max) b)
         {
-            if (!a.WorldBox(out var amin, out var amax) || !b.WorldBox(out var bmin, out var bmax)) return false;
-            return amin.x <= bmax.x && amax.x >= bmin.x && amin.y <= bmax.y && amax.y >= bmin.y && amin.z <= bmax.z && amax.z >= bmin.z;
+            if (!a.has || !b.has) return false;
+            return a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y && a.min.z <= b.max.z && a.max.z >= b.min.z;
         }
         static void Tell(Collider to, Collider other, string message)
         {
@@ -102,12 +96,14 @@ namespace UnityEngine
         internal static void CheckTriggers()
         {
             var cols = Colliders().ToList();
+            // Each collider's world box, worked out once a frame.
+            var boxes = cols.Select(c => (has: c.WorldBox(out var min, out var max), min, max)).ToList();
             var now = new HashSet<(Collider, Collider)>();
             for (int i = 0; i < cols.Count; i++)
                 for (int j = i + 1; j < cols.Count; j++)
                 {
                     Collider a = cols[i], b = cols[j];
-                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && Overlap(a, b)) now.Add((a, b));
+                    if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && Overlap(boxes[i], boxes[j])) now.Add((a, b));
                 }
             foreach (var p in now)
                 if (!touching.Contains(p)) { Tell(p.Item1, p.Item2, "OnTriggerEnter"); Tell(p.Item2, p.Item1, "OnTriggerEnter"); }

@@ -12,7 +12,7 @@ namespace UnityEngine
         // Stand-in only: every call that reached the Java side, as "method(arg, arg)".
         public static readonly List<string> Calls = new List<string>();
         protected string className;
-        protected AndroidJavaObject(string className, bool quiet) { this.className = className; }
+        protected AndroidJavaObject(string className) { this.className = className; }
         void Record(string method, object[] args)
         {
             var s = method + "(" + string.Join(", ", (args ?? new object[0]).Select(a => a == null ? "null" : a.ToString())) + ")";
@@ -22,7 +22,7 @@ namespace UnityEngine
         static T Answer<T>(string name)
         {
             if (typeof(T) == typeof(string)) return (T)(object)"";
-            if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T))) return (T)(object)new AndroidJavaObject(name, true);
+            if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T))) return (T)(object)new AndroidJavaObject(name);
             return default(T);
         }
         public void Call(string methodName, params object[] args) { Record(methodName, args); }
@@ -32,7 +32,7 @@ namespace UnityEngine
     }
     public class AndroidJavaClass : AndroidJavaObject
     {
-        public AndroidJavaClass(string className) : base(className, true) { }
+        public AndroidJavaClass(string className) : base(className) { }
     }
 
     public static class Social

@@ -93,10 +93,7 @@ namespace UnityEngine.EventSystems
             bool overridden = false;
             for (; t != null; t = t.parent)
             {
-                Transform p = t.parent;
-                int i = 0;
-                if (p != null) while (i < p.childCount && p.GetChild(i) != t) i++;
-                key.Insert(0, i);
+                key.Insert(0, t.GetSiblingIndex());
                 Canvas c = t.GetComponent<Canvas>();
                 if (c != null && !overridden) { canvasOrder = c.sortingOrder; overridden = c.overrideSorting; }
             }
