@@ -700,6 +700,14 @@ public class AppEngine : CSingletonMonoBehaviour<AppEngine>, IEventReceiver
         return 0;
     }
 
+    /// <summary>
+    /// The values allowed for the config, in stepping order; initDic must have run.
+    /// </summary>
+    public static List<int> GetConfigValues(ConfigIndex item)
+    {
+        return m_configKV[item];
+    }
+
     public class GameFlow
     {
         public const int IM_SDK = 2;

@@ -11,9 +11,6 @@ using SLua;
 /// </summary>
 public class TestConfigWindow
 {
-    // The GameConst enum that holds the allowed values of each ConfigIndex, in ConfigIndex order.
-    static readonly Type[] ValueTypes = { typeof(GameConst.LoginSever), typeof(GameConst.LoginFlow), typeof(GameConst.ChargeState), typeof(GameConst.ServerListUrl), typeof(GameConst.Guide) };
-
     GameObject m_window;
     Dictionary<AppEngine.ConfigIndex, Text> m_lines = new Dictionary<AppEngine.ConfigIndex, Text>();
 
@@ -48,12 +45,7 @@ public class TestConfigWindow
 
     void StepConfig(AppEngine.ConfigIndex ci)
     {
-        List<int> values = new List<int>();
-        foreach (object v in Enum.GetValues(ValueTypes[(int)ci]))
-        {
-            values.Add(Convert.ToInt32(v));
-        }
-        // AppEngine's allowed list for each index holds the enum's values in this same order.
+        List<int> values = AppEngine.GetConfigValues(ci);
         int next = values[(AppEngine.GetIndex(ci) + 1) % values.Count];
         AppEngine.SaveConfig(ci, next);
         Refresh(ci);

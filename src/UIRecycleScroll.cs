@@ -235,6 +235,8 @@ public class UIRecycleScroll : MonoBehaviour
         Vector2 content_localPos = m_Rect.anchoredPosition;
         //content在可视区域外的距离
         float contentDis = m_direction == Direction.Horizontal ? -content_localPos.x : content_localPos.y;
+        Vector2 viewSize = m_ScrollRect.GetComponent<RectTransform>().sizeDelta;
+        float viewLength = m_direction == Direction.Horizontal ? viewSize.x : viewSize.y;
         // First pass frees live items that no longer lie wholly inside the viewport. The second
         // pass shows items that do.
         for (int i = 0; i < m_cellPosDic.Count / 3; ++i)
@@ -243,7 +245,7 @@ public class UIRecycleScroll : MonoBehaviour
             {
                 GameObject cell = m_usedObjectDic["index" + i];
                 if ((m_cellPosDic["beginPos" + i] >= contentDis
-                                && m_cellPosDic["endPos" + i] <= (m_direction == Direction.Horizontal ? m_ScrollRect.GetComponent<RectTransform>().sizeDelta.x : m_ScrollRect.GetComponent<RectTransform>().sizeDelta.y) + contentDis))
+                                && m_cellPosDic["endPos" + i] <= viewLength + contentDis))
                 {
                     continue;
                 }
@@ -258,7 +260,7 @@ public class UIRecycleScroll : MonoBehaviour
         {
             //cell不在可视区域就不执行下面的逻辑
             if (((m_cellPosDic["beginPos" + i]) < contentDis
-                             || (m_cellPosDic["endPos" + i]) > (m_direction == Direction.Horizontal ? m_ScrollRect.GetComponent<RectTransform>().sizeDelta.x : m_ScrollRect.GetComponent<RectTransform>().sizeDelta.y) + contentDis))
+                             || (m_cellPosDic["endPos" + i]) > viewLength + contentDis))
             {
                 continue;
             }

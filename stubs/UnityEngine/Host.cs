@@ -338,8 +338,8 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { return new Scene { m_name = UnityEngine.World.activeScene }; }
         public static void LoadScene(string sceneName)
         {
-                foreach (var go in UnityEngine.World.objects.ToArray())
-                    if (go.transform.parent == null && !go.dontDestroy) Object.Destroy(go);
+            foreach (var go in UnityEngine.World.objects.ToArray())
+                if (go.transform.parent == null && !go.dontDestroy) Object.Destroy(go);
             UnityEngine.World.activeScene = sceneName;
         }
         public static AsyncOperation LoadSceneAsync(string sceneName)

@@ -142,8 +142,7 @@ namespace UnityEngine
         {
             var r = new List<T>();
             foreach (var go in World.Tree(this))
-                if (includeInactive || go.activeInHierarchy)
-                    foreach (var c in go.components) if (c is T t && !c.destroyed) r.Add(t);
+                if (includeInactive || go.activeInHierarchy) r.AddRange(go.GetComponents<T>());
             return r.ToArray();
         }
         public T GetComponentInParent<T>() { var a = GetComponentsInParent<T>(); return a.Length > 0 ? a[0] : default(T); }
@@ -151,8 +150,7 @@ namespace UnityEngine
         {
             var r = new List<T>();
             for (var t = m_transform; t != null; t = t.m_parent)
-                if (includeInactive || t.gameObject.activeInHierarchy)
-                    foreach (var c in t.gameObject.components) if (c is T x && !c.destroyed) r.Add(x);
+                if (includeInactive || t.gameObject.activeInHierarchy) r.AddRange(t.gameObject.GetComponents<T>());
             return r.ToArray();
         }
 

@@ -87,10 +87,11 @@ namespace UnityEngine
             if (!a.has || !b.has) return false;
             return a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y && a.min.z <= b.max.z && a.max.z >= b.min.z;
         }
-        static void Tell(Collider to, Collider other, string message)
+        // The message, with its argument, to the live behaviours on the component's object.
+        internal static void Tell(Component to, string message, object arg)
         {
             foreach (var c in to.gameObject.components.ToArray())
-                if (c is MonoBehaviour mb && !mb.destroyed && mb.isActiveAndEnabled) Messages.Send(mb, message, new object[] { other });
+                if (c is MonoBehaviour mb && !mb.destroyed && mb.isActiveAndEnabled) Messages.Send(mb, message, new object[] { arg });
         }
         // Once a frame: a pair (one side a trigger) that starts overlapping gets OnTriggerEnter on both sides, OnTriggerExit when it parts.
         internal static void CheckTriggers()
@@ -106,9 +107,9 @@ namespace UnityEngine
                     if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && Overlap(boxes[i], boxes[j])) now.Add((a, b));
                 }
             foreach (var p in now)
-                if (!touching.Contains(p)) { Tell(p.Item1, p.Item2, "OnTriggerEnter"); Tell(p.Item2, p.Item1, "OnTriggerEnter"); }
+                if (!touching.Contains(p)) { Tell(p.Item1, "OnTriggerEnter", p.Item2); Tell(p.Item2, "OnTriggerEnter", p.Item1); }
             foreach (var p in touching)
-                if (!now.Contains(p) && p.Item1 && p.Item2) { Tell(p.Item1, p.Item2, "OnTriggerExit"); Tell(p.Item2, p.Item1, "OnTriggerExit"); }
+                if (!now.Contains(p) && p.Item1 && p.Item2) { Tell(p.Item1, "OnTriggerExit", p.Item2); Tell(p.Item2, "OnTriggerExit", p.Item1); }
             touching = now;
         }
     }
@@ -152,8 +153,7 @@ namespace UnityEngine
             var mid = t.TransformPoint(center);
             foreach (var c in Physics.Colliders().ToList())
             {
-                if (c == this || c.isTrigger || c.gameObject == gameObject || !Physics_Overlap(c)) continue;
-                c.WorldBox(out var min, out var max);
+                if (c == this || c.isTrigger || c.gameObject == gameObject || !Overlaps(c, out var min, out var max)) continue;
                 var f = max.y <= mid.y ? CollisionFlags.Below : min.y >= mid.y ? CollisionFlags.Above : CollisionFlags.Sides;
                 flags |= f;
                 var p = Vector3.Min(Vector3.Max(mid, min), max);
@@ -161,14 +161,15 @@ namespace UnityEngine
                 {
                     controller = this, collider = c, point = p, normal = (mid - p).normalized, moveDirection = motion.normalized, moveLength = motion.magnitude
                 };
-                foreach (var comp in gameObject.components.ToArray())
-                    if (comp is MonoBehaviour mb && !mb.destroyed && mb.isActiveAndEnabled) Messages.Send(mb, "OnControllerColliderHit", new object[] { hit });
+                Physics.Tell(this, "OnControllerColliderHit", hit);
             }
             return flags;
         }
-        bool Physics_Overlap(Collider c)
+        // Whether the boxes overlap (touching is not enough); bmin/bmax: c's world box.
+        bool Overlaps(Collider c, out Vector3 bmin, out Vector3 bmax)
         {
-            if (!WorldBox(out var amin, out var amax) || !c.WorldBox(out var bmin, out var bmax)) return false;
+            bmin = bmax = Vector3.zero;
+            if (!WorldBox(out var amin, out var amax) || !c.WorldBox(out bmin, out bmax)) return false;
             return amin.x < bmax.x && amax.x > bmin.x && amin.y < bmax.y && amax.y > bmin.y && amin.z < bmax.z && amax.z > bmin.z;
         }
     }

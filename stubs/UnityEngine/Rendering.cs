@@ -12,12 +12,7 @@ namespace UnityEngine
         public float fieldOfView = 60f, nearClipPlane = 0.3f, orthographicSize = 5f;
         public bool orthographic;
         public Rect rect = new Rect(0, 0, 1, 1);
-        static IEnumerable<Camera> Live()
-        {
-            foreach (var go in World.objects.ToArray())
-                if (!go.destroyed && go.activeInHierarchy)
-                    foreach (var c in go.components) if (c is Camera cam && cam.m_enabled && !cam.destroyed) yield return cam;
-        }
+        static IEnumerable<Camera> Live() { return FindObjectsOfType<Camera>().Where(c => c.m_enabled); }
         public static Camera main { get { return Live().FirstOrDefault(c => c.gameObject.tag == "MainCamera"); } }
         public static Camera[] allCameras { get { return Live().ToArray(); } }
         public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
@@ -94,12 +89,10 @@ namespace UnityEngine
     }
     public sealed class Texture2D : Texture
     {
-        internal byte[] data;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
-        // Reads the size from PNG data and keeps the bytes.
+        // Reads the size from PNG data.
         public bool LoadImage(byte[] bytes)
         {
-            data = bytes;
             if (bytes == null || bytes.Length < 24) return false;
             if (bytes[0] == 0x89 && bytes[1] == 'P')
             {

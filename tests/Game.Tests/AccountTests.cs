@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
@@ -20,7 +19,7 @@ public class AccountTests : GameTest
     public override void Dispose()
     {
         if (center != null) center.Dispose();
-        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + Servers.HttpPort);
+        Proxy(Servers.HttpPort);
         base.Dispose();
     }
 
@@ -36,22 +35,18 @@ public class AccountTests : GameTest
         Lua("sdk = SDKInterface.Instance");
     }
 
-    static object Lua(string chunk) { return LuaSvr.mainState.doString(chunk); }
-    static object G(string name) { return LuaSvr.mainState[name]; }
     static string Uid { get { return SDKInterface.Instance.GetUniqueIdentifier(); } }
     static bool Called(string call) { lock (AndroidJavaObject.Calls) return AndroidJavaObject.Calls.Contains(call); }
 
     /// <summary>A user center reached through http_proxy that records each URL and answers answer(n) to the n-th.</summary>
     sealed class UserCenter : IDisposable
     {
-        readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+        readonly TcpListener listener = ProxyListener();
         readonly Func<int, string> answer;
         readonly List<string> urls = new List<string>();
         public UserCenter(Func<int, string> answer)
         {
             this.answer = answer;
-            listener.Start();
-            HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
             Task.Run(Serve);
         }
         public string[] Urls { get { lock (urls) return urls.ToArray(); } }
@@ -217,6 +212,7 @@ public class AccountTests : GameTest
     [Fact]
     public void FocusChangesCallTheLuaForegroundAndBackground()
     {
+        UserDefault.getInstance().setStringForKey("IPConvertKey", "127.0.0.1"); // answers the launcher's ping at once, not after 30 s
         Up(full: true);
         Lua("__G__ENTER__BACKGROUND__ = function() bg = true end; __G__ENTER__FOREGROUND__ = function() fg = true end");
         EngineHost.SendApplicationFocus(false);

@@ -3,10 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using FSG.MeshAnimator;
-using SLua;
 using UnityEngine;
 using Xunit;
 using BT = GameEnum.BattleType;
@@ -39,14 +37,11 @@ public class ActorTests : GameTest
         ["Stage.prefab"] = "Stage : EffectsNode\n  EF_10000_show\n  FxA\n  FxB",
         ["Scene.prefab"] = "Scene\n  Canvas : HeroAnimationTest hero=@Hero ; AnimationObjects objs=[@A,@B]\n  Hero : Animator\n  A : Animator\n  B : Animator\n  Btn : ButtonClick ; ButtonClick2",
     };
-    static readonly LuaState Lua = new LuaState();
 
     public ActorTests()
     {
-        string res = Directory.CreateDirectory(Path.Combine(DataDir, "res")).FullName;
-        using (var zip = ZipFile.Open(Path.Combine(res, "actors"), ZipArchiveMode.Create))
-            foreach (var a in Content)
-                using (var w = new StreamWriter(zip.CreateEntry(a.Key).Open())) w.Write(a.Value);
+        string res = Path.Combine(DataDir, "res");
+        Bundle(Path.Combine(res, "actors"), Content.Select(a => (a.Key, a.Value)).ToArray());
         File.WriteAllText(Path.Combine(res, "manifest"), "actors " + string.Join(" ", Content.Keys));
         CSingletonMonoBehaviour<AssetBundleManager>.Instance.InitManifest();
         ResourcePoolManager.GetInstance().Initialize();
@@ -60,8 +55,6 @@ public class ActorTests : GameTest
 
     static GameObject Spawn(int id) => ResourcePoolManager.GetInstance().SpawnResourceSynchronous(id);
     static T Spawn<T>(int id) => Spawn(id).GetComponent<T>();
-    static LuaFunction Fn(string v) => (LuaFunction)Lua.doString(v + " = 0 return function() " + v + " = " + v + " + 1 end");
-    static int Calls(string v) => (int)(double)Lua[v];
     static string State(Transform t) => t.GetComponent<Animator>().currentState;
     static Camera Cam(string name, float x) { var c = new GameObject(name).AddComponent<Camera>(); c.transform.position = new Vector3(x, 0, -10); return c; }
     static void Near(Vector3 expected, Vector3 actual) => Assert.True(expected == actual, "expected " + expected + ", got " + actual);

@@ -4,8 +4,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
@@ -40,7 +38,7 @@ public class LauncherTests : GameTest
         if (cdn != null) cdn.Stop();
         if (mute != null) mute.Stop();
         held.ForEach(c => c.Close());
-        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + Servers.HttpPort);
+        Proxy(Servers.HttpPort);
         base.Dispose();
         try { Directory.Delete(DataDir + "-cdn", true); } catch (IOException) { }
     }
@@ -88,7 +86,7 @@ public class LauncherTests : GameTest
         }
         if (edit != null) edit(dir);
         cdn = StandInServers.Start(0, 0, Path.GetDirectoryName(dir));
-        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + cdn.HttpPort);
+        Proxy(cdn.HttpPort);
         return dir;
     }
 
@@ -243,9 +241,7 @@ public class LauncherTests : GameTest
     [Fact]
     public void CdnNotAnswering_LauncherKeepsWaiting()
     {
-        mute = new TcpListener(IPAddress.Loopback, 0);
-        mute.Start();
-        HttpClient.DefaultProxy = new WebProxy("http://127.0.0.1:" + ((IPEndPoint)mute.LocalEndpoint).Port);
+        mute = ProxyListener();
         Task.Run(async () =>
         {
             while (true)

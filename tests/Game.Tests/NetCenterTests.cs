@@ -133,12 +133,12 @@ public class NetCenterTests : GameTest
         Connect();
         new LuaSvr();
         Lua_NetCenter.reg(LuaSvr.mainState.L);
-        LuaSvr.mainState.doString(@"nc = NetCenter.ShareNetCenter() got = ''
+        Lua(@"nc = NetCenter.ShareNetCenter() got = ''
             for i = 1, 20 do local _, m = nc:popReUseNetCmd() m:PutCmd(0x3000 + i) m:PutAction(2) m:WriteInt(i) nc:SendCMDMessage(m) nc:PushReUseNetCmd(m) end
             function poll() local m = nc:getCmdLua() while m do got = got .. m:Cmd() - 0x3000 .. '.' .. m:ReadInt() .. ' ' m = nc:getCmdLua() end return got end");
         string want = string.Concat(Enumerable.Range(1, 20).Select(i => i + "." + i + " "));
-        EngineHost.RunUntil(() => (string)LuaSvr.mainState.doString("return poll()") == want, 10);
-        Assert.Equal(want, LuaSvr.mainState["got"]);
+        EngineHost.RunUntil(() => (string)Lua("return poll()") == want, 10);
+        Assert.Equal(want, G("got"));
         Send(0x2001, 1, 1); Send(0x2002, 1, 2);
         Until(() => Nc.GetAvailableCmdCount() == 2, 10);
         Nc.StopNetCenter();

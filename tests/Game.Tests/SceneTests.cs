@@ -16,7 +16,6 @@ public class SceneTests : GameTest
     static void Frame(params Touch[] t) { Input.SetTouches(t); EngineHost.Step(); }
     static void Drag(float x, float y, float x1, float y1) { Frame(T(x, y, B)); Frame(T(x1, y1, M)); }
     static void Pinch(float gap, TouchPhase p = M) { Frame(T(568 - gap / 2, 320, p), T(568 + gap / 2, 320, p, 1)); }
-    static object G(string name) { return LuaSvr.mainState[name]; }
     static float Fov { get { return Camera.main.fieldOfView; } }
     static void Near(Vector3 want, Vector3 got, float eps = 0.01f) { Assert.True((want - got).magnitude < eps, want + " != " + got); }
     static Vector3 Ground(float x, float y) { var r = Camera.main.ScreenPointToRay(new Vector2(x, y)); return r.GetPoint(-r.origin.y / r.direction.y); }
@@ -43,7 +42,7 @@ public class SceneTests : GameTest
     static MainSceneCD Main()
     {
         new LuaSvr();
-        LuaSvr.mainState.doString("drags = 0 function MainDragCallback() drags = drags + 1 end function ReMainDragCallback() released = true end " +
+        Lua("drags = 0 function MainDragCallback() drags = drags + 1 end function ReMainDragCallback() released = true end " +
             "function OnClickCallBackLua(id) clicked = id end function CallPlotClickEnd(id) return allow end");
         var cd = Cam(new Vector3(10, 30, -30)).gameObject.AddComponent<MainSceneCD>();
         cd.ItemOffset = new GameObject("ItemOffset").transform;
@@ -55,11 +54,11 @@ public class SceneTests : GameTest
     public void SceneLoaderLoadsScenesForLua()
     {
         new LuaSvr().init(null, () => { });
-        LuaSvr.mainState.doString("SceneLoader.LuaInstance():SyncLoadScene('Main', function() synced = true end)");
+        Lua("SceneLoader.LuaInstance():SyncLoadScene('Main', function() synced = true end)");
         Assert.Equal("Main", SceneManager.GetActiveScene().name);
         EngineHost.Run(0.4f); Assert.Null(G("synced"));
         EngineHost.Run(0.2f); Assert.Equal(true, G("synced"));
-        LuaSvr.mainState.doString("SceneLoader.LuaInstance():AsyncLoadScene('World', function(op) loading = op end)");
+        Lua("SceneLoader.LuaInstance():AsyncLoadScene('World', function(op) loading = op end)");
         var op = Assert.IsType<AsyncOperation>(G("loading"));
         EngineHost.Step(); Assert.True(op.isDone); Assert.Equal("World", SceneManager.GetActiveScene().name);
     }
