@@ -1,7 +1,9 @@
 // Replacement for SLua (Lua for Unity) over MoonSharp: the members the scripts use, with real Lua.
 // CLR objects reach Lua as MoonSharp userdata (any type); a bound type is a global named like it whose static
 // members are called with "." (NetCenter.ShareNetCenter()) and whose instances' members with ":".
-// A Lua function or table handed to a C# parameter of type LuaFunction / LuaTable becomes one.
+// A Lua function or table handed to a C# parameter of type LuaFunction / LuaTable becomes one; a function handed to
+// System.Action becomes a delegate that calls it. As in SLua, enum values reach Lua as numbers, a bound type also shows the
+// public statics it inherits, and Lua has the standard library.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,7 +14,10 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using MoonSharp.Interpreter;
 using MoonSharp.Interpreter.Interop;
+using MoonSharp.Interpreter.Interop.BasicDescriptors;
+using MoonSharp.Interpreter.Interop.RegistrationPolicies;
 using MoonSharp.Interpreter.Loaders;
+using MoonSharp.Interpreter.Platforms;
 
 namespace SLua
 {
@@ -84,9 +89,12 @@ namespace SLua
 
 		static LuaState()
 		{
-			UserData.RegistrationPolicy = InteropRegistrationPolicy.Automatic;
+			// MoonSharp would take the engine stand-in for Unity: a limited platform (no io) and a loader of Unity assets.
+			typeof(PlatformAutoDetector).GetField("m_AutoDetectionsDone", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+			UserData.RegistrationPolicy = new EnumsAsNumbers();
 			CustomConvertersCollection c = Script.GlobalOptions.CustomConverters;
 			c.SetScriptToClrCustomConversion(DataType.Function, typeof(LuaFunction), v => new LuaFunction(v.Function));
+			c.SetScriptToClrCustomConversion(DataType.Function, typeof(Action), v => { var f = new LuaFunction(v.Function); return (Action)(() => f.call()); });
 			c.SetScriptToClrCustomConversion(DataType.Table, typeof(LuaTable), v => new LuaTable(v.Table));
 			c.SetClrToScriptCustomConversion<LuaFunction>(f => DynValue.NewClosure(f.fn));
 			c.SetClrToScriptCustomConversion<LuaTable>(t => DynValue.NewTable(t.table));
@@ -146,6 +154,20 @@ namespace SLua
 				case DataType.UserData: return v.UserData.Object;
 				default: return null;
 			}
+		}
+
+		/// <summary>Automatic registration, except that an enum's values are pushed as numbers: an unregistered enum is left
+		/// to MoonSharp's number conversion, a registered one (bound, or nested in a bound type) gets a converter.</summary>
+		class EnumsAsNumbers : IRegistrationPolicy
+		{
+			public IUserDataDescriptor HandleRegistration(IUserDataDescriptor newDescriptor, IUserDataDescriptor oldDescriptor)
+			{
+				if (newDescriptor != null && newDescriptor.Type.IsEnum)
+					Script.GlobalOptions.CustomConverters.SetClrToScriptCustomConversion(newDescriptor.Type, (s, o) => DynValue.NewNumber(Convert.ToDouble(o)));
+				return oldDescriptor ?? newDescriptor;
+			}
+
+			public bool AllowTypeAutoRegistration(Type type) { return !type.IsEnum; }
 		}
 
 		/// <summary>require(name) loads the module's bytes through loaderDelegate.</summary>
@@ -221,7 +243,10 @@ namespace SLua
 
 		internal static DynValue Static(Type t)
 		{
-			UserData.RegisterType(t);
+			var d = (DispatchingUserDataDescriptor)UserData.RegisterType(t);
+			for (Type b = t.BaseType; b != null && b != typeof(object); b = b.BaseType)
+				foreach (var m in new StandardUserDataDescriptor(b, InteropAccessMode.Default).Members)
+					if (m.Value.IsStatic && m.Key != "__new" && !d.HasMember(m.Key)) d.AddMember(m.Key, m.Value);
 			return UserData.CreateStatic(t);
 		}
 	}

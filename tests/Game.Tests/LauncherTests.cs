@@ -200,17 +200,19 @@ public class LauncherTests : GameTest
     }
 
     [Fact]
-    public void CheckAddRes_DownloadsOnlyNamedAddFiles_ThenFinishes()
+    public void CheckAddRes_FromLua_DownloadsOnlyNamedAddFiles_ThenCallsTheLuaFunction()
     {
         Cdn(Files("add", "a", 2));
         Start();
-        int finished = 0;
-        Downloads.CheckAddRes(new List<string>(), () => finished++);
-        Assert.Equal(1, finished);
-        Downloads.CheckAddRes(new List<string> { "a1", "lua" }, () => finished++);
-        Until(() => finished == 2, 10);
+        Lua("finished = 0 DownloadManager.Instance:CheckAddRes({}, function() finished = finished + 1 end)");
+        Assert.Equal(1.0, G("finished"));
+        Lua("DownloadManager.Instance:CheckAddRes({'a1', 'lua'}, function() finished = finished + 1 end)" +
+            " idle = NetCenter.ShareNetCenter():GetState() == 0 stdlib = type(io) == 'table' and os.getenv('PATH') ~= nil");
+        Until(() => 2.0.Equals(G("finished")), 10);
         Assert.True(File.Exists(Res("a1")));
         Assert.False(File.Exists(Res("a0")));
+        Assert.Equal(true, G("idle"));
+        Assert.Equal(true, G("stdlib"));
     }
 
     [Theory]
