@@ -1,5 +1,7 @@
 // The host's part of the Launcher scene, as the Unity player runs it: the scene's one object holding Launcher,
 // frames at 30 per second until the Lua machine has started or a time limit, then OnApplicationQuit.
+// The device's Java side answers getBundleVersion with the app's bundle info: app id, channel, store link, update link,
+// client version (Application.version) and check version, joined by "==".
 // Prints what the screen would show: each UI Text and the loading bar whenever they change.
 // Usage: Example [seconds, default 120]
 using System;
@@ -16,6 +18,8 @@ public static class Program
     {
         double limit = args.Length > 0 ? double.Parse(args[0], CultureInfo.InvariantCulture) : 120;
         Dictionary<UnityEngine.Object, string> shown = new Dictionary<UnityEngine.Object, string>();
+        AndroidJavaObject.SetAnswer("getBundleVersion", string.Join("==", "com.game.example", "googleplay",
+            "https://play.game.example/store", "https://download.game.example/update", Application.version, Application.version));
         new GameObject("Launcher", typeof(Launcher));
         // Launcher.Awake has made AppEngine already, so Instance does not create a second one.
         AppEngine engine = CSingletonMonoBehaviour<AppEngine>.Instance;

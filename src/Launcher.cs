@@ -70,6 +70,7 @@ public class Launcher : MonoBehaviour, DownloadDelegate
 			return;
 		}
 
+		language = (int)CSharpUtils.GetDeviceSysLanguage();
 		float startTime = Time.realtimeSinceStartup;
 		// The tips dictionary must be filled before any SetTip, DownloadProgress or PopTipView
 		// call, since those read it without a null check.

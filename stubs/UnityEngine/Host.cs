@@ -77,6 +77,7 @@ namespace UnityEngine
             FrameTime = 1f / 30f; fixedAcc = 0;
             Time.Reset(); Input.Reset(); Screen.Reset(); Application.Reset(); PlayerPrefs.cache = null;
             Event.current = null;
+            lock (AndroidJavaObject.answers) AndroidJavaObject.answers.Clear();
             EventSystems.EventSystem.current = null;
         }
     }

@@ -1,5 +1,6 @@
-// Stand-in for the device side that Unity reaches from UnityEngine: the Java bridge (AndroidJavaObject/Class answer every call
-// with "", false, 0 or a new object, and record it) and Social.localUser (a sign-in that never succeeds).
+// Stand-in for the device side that Unity reaches from UnityEngine: the Java bridge (AndroidJavaObject/Class record every call
+// and answer what the host has set for the method, else "", false, 0 or a new object) and Social.localUser (a sign-in that
+// never succeeds).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +12,9 @@ namespace UnityEngine
     {
         // Stand-in only: every call that reached the Java side, as "method(arg, arg)".
         public static readonly List<string> Calls = new List<string>();
+        internal static readonly Dictionary<string, object> answers = new Dictionary<string, object>();
+        // Stand-in only: the host sets what the device's Java side answers a method (EngineHost.Reset drops the answers).
+        public static void SetAnswer(string method, object answer) { lock (answers) answers[method] = answer; }
         protected string className;
         protected AndroidJavaObject(string className) { this.className = className; }
         void Record(string method, object[] args)
@@ -21,6 +25,7 @@ namespace UnityEngine
         }
         static T Answer<T>(string name)
         {
+            lock (answers) if (answers.TryGetValue(name, out var a)) return (T)a;
             if (typeof(T) == typeof(string)) return (T)(object)"";
             if (typeof(AndroidJavaObject).IsAssignableFrom(typeof(T))) return (T)(object)new AndroidJavaObject(name);
             return default(T);

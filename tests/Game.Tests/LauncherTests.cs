@@ -105,17 +105,25 @@ public class LauncherTests : GameTest
 
     static void Click() { Ui<Button>("btn_ok").onClick.Invoke(); }
 
+    /// <summary>What the device's Java side answers getBundleVersion: app id, channel, store link, update link, client
+    /// version, check version.</summary>
+    static void Bundle(string client, string store)
+    {
+        AndroidJavaObject.SetAnswer("getBundleVersion", string.Join("==", "app", "channel", store, "https://upd.test", client, client));
+    }
+
     [Theory]
     [InlineData(SystemLanguage.English, "Checking for resource updates...")]
     [InlineData(SystemLanguage.Arabic, "جارٍ التحقق من تحديثات الموارد...")]
     public void FirstStart_ShowsTipAndVersions_DownloadsStartGroups_RunsLauncherLua(SystemLanguage language, string tip)
     {
         Application.systemLanguage = language;
+        Bundle("1.2.3", "https://store.test");
         Start(false);
         Until(() => Text("TipText") != null, 5);
         Assert.Equal(tip, Text("TipText"));
         Assert.Equal("Res:1", Text("ResVerText"));
-        Assert.Equal("Client:" + SDKInterface.Instance.GetClientVersion(), Text("ClientVerText"));
+        Assert.Equal("Client:1.2.3", Text("ClientVerText"));
         float moved = 0;
         Until(() => { moved = Math.Max(moved, Bar); return Engine.m_hasInit; }, 30);
         Assert.True(moved > 0);
@@ -143,24 +151,37 @@ public class LauncherTests : GameTest
     [Fact]
     public void LongDownload_UpdatesProgressAndSpeedTexts()
     {
-        Cdn(Files("start", "f", 40)); // one file a frame at the least: over 1 s of frames
+        Cdn(dir => { Files("start", "f", 40)(dir); Files("add", "a", 2)(dir); }); // one file a frame at the least: over 1 s of frames
         Start(false);
         HashSet<string> seen = new HashSet<string>();
         Until(() => { seen.Add(Text("TipText") ?? ""); seen.Add(Text("DownloadSpeedText") ?? ""); return Engine.m_hasInit; }, 30);
         Assert.Contains(seen, t => Regex.IsMatch(t, @"^Downloading resources\.\.\. ([1-9]|[1-9]\d)%$"));
         Assert.Contains(seen, t => Regex.IsMatch(t, @"^[1-9][\d.]*K?B/s$"));
         Assert.True(File.Exists(Res("f39")));
+        // A second download in the same run: its speeds count its own bytes only.
+        EngineHost.FrameTime = 1.5f; // a speed every frame
+        seen.Clear();
+        bool finished = false;
+        Downloads.CheckAddRes(new List<string> { "a0", "a1" }, () => finished = true);
+        Until(() => { seen.Add(Text("DownloadSpeedText")); return finished; }, 10);
+        Assert.DoesNotContain(seen, t => t.StartsWith("-"));
+        Assert.Contains(seen, t => Regex.IsMatch(t, @"^[1-9][\d.]*K?B/s$"));
     }
 
-    [Fact]
-    public void ClientBelowCdnMinimum_ForceUpdatePromptOpensStoreLink()
+    [Theory]
+    [InlineData(SystemLanguage.English, "A new version of the game is available. Please update it from the store to continue.", TextAnchor.UpperLeft)]
+    [InlineData(SystemLanguage.Arabic, "يتوفر إصدار جديد من اللعبة. يرجى تحديثها من المتجر للمتابعة.", TextAnchor.UpperRight)]
+    public void ClientBelowCdnMinimum_ForceUpdatePromptOpensStoreLink(SystemLanguage language, string tip, TextAnchor alignment)
     {
+        Application.systemLanguage = language;
         Application.version = "0.9.0"; // the CDN's list asks 1.0.0
+        Bundle("0.9.0", "https://store.test/game");
         Start(false);
         Until(() => Text("lab_desc") != null, 30);
-        Assert.Equal("A new version of the game is available. Please update it from the store to continue.", Text("lab_desc"));
+        Assert.Equal(tip, Text("lab_desc"));
+        Assert.Equal(alignment, Ui<Text>("lab_desc").alignment);
         Click();
-        Assert.Contains("Application.OpenURL: " + SDKInterface.Instance.GetStoreLink() + Environment.NewLine, Log);
+        Assert.Contains("Application.OpenURL: https://store.test/game" + Environment.NewLine, Log);
         EngineHost.Run(2);
         Assert.False(Engine.m_hasInit);
         Assert.Null(Downloads.DownList);
