@@ -130,8 +130,8 @@ public class NetCenter : Singleton<NetCenter>
         {
             server_port = tPort;
         }
-        // Clears state, buffers and the received queue and stops a running socket before the new
-        // attempt.
+        // Stops a running socket, then clears state, buffers and the received queue, before the
+        // new attempt.
         StopNetCenter();
         if (sendBuf == null)
         {
@@ -161,11 +161,11 @@ public class NetCenter : Singleton<NetCenter>
 
     public void StopNetCenter()
     {
+        _CloseSocket();
         mAvailableCmdCount = 0;
         sendBuf = receivedBuf = null;
         mReceivedNetCmdVector.Clear();
         prestate  = state = SOCKETSTATE.SS_INIT;
-        _CloseSocket();
     }
 
     /// <summary>

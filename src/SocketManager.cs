@@ -222,7 +222,7 @@ public  class SocketManager
                 login.PutAction(0x01);
                 var stream =new ByteArray(loginInfo);
                 login.WriteProtobuf(stream);
-                _netCenter.SendCMDMessage(ref login);
+                _netCenter?.SendCMDMessage(ref login);
             }     
         }
         catch (SocketException e)

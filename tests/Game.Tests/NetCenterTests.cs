@@ -147,6 +147,31 @@ public class NetCenterTests : GameTest
         Until(() => srv.ClientCount == 0, 5);
     }
 
+    [Fact]
+    public void StopWhileTheServerTalksOrRightAfterConnectingEndsIdle()
+    {
+        Start();
+        a.Stop(); b.Stop();
+        a = new StandInGameServer(a.Port, 0.002); b = new StandInGameServer(b.Port, 0.002); // heartbeats every 2 ms
+        try
+        {
+            for (int i = 0; i <= 30; i++) // the last round stops as soon as the link is up
+            {
+                Nc.StartConnect("127.0.0.1", ports);
+                Until(() => Nc.GetState() == SOCKETSTATE.SS_CONNECTED && (i == 30 || Got(a, 0, 0) != null || Got(b, 0, 0) != null), 10);
+                Nc.StopNetCenter();
+                Assert.Equal(SOCKETSTATE.SS_INIT, Nc.GetState());
+                Assert.Null(Nc.getCmdLua());
+                a.Received.Clear(); b.Received.Clear();
+            }
+        }
+        finally
+        {
+            a.Stop(); b.Stop();
+            a = new StandInGameServer(a.Port, 0); b = new StandInGameServer(b.Port, 0);
+        }
+    }
+
     [Theory]
     [InlineData(0x1241, 0x82, 11)]
     [InlineData(0x1241, 0x97, 12)]
