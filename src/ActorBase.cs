@@ -1,4 +1,4 @@
-// Stands in for the game's missing fight actor and its state controller, which drive the actor's renderer.
+// The fight actor and its state controller, which drive the actor's renderer.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,4 @@
-// Stands in for the game's missing parts of a fighter's prefab: HUD text, blood bar, LOD meshes and role materials.
+// The parts of a fighter's prefab: HUD text, blood bar, LOD meshes and role materials.
 using System.Collections.Generic;
 using UnityEngine;
 using SLua;

@@ -80,9 +80,9 @@ public class ActorRendererSequnce : ActorRendererBase
 
 	public override void Update()
 	{
-		this.m_updateTime += Time.deltaTime;
 		if (this.m_curAnimation != null)
 		{
+			this.m_updateTime += Time.deltaTime;
 			if (this.m_meshRenderer == null)
 			{
 				this.BakeNewMesh();

@@ -1,4 +1,4 @@
-// The game's own bundle index (missing from the first commit): reads the downloaded "manifest" and opens bundles.
+// The bundle index: reads the downloaded "manifest" and opens bundles.
 using UnityEngine;
 using System;
 using System.Collections.Generic;

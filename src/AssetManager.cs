@@ -1,4 +1,4 @@
-// The game's own asset loader (missing from the first commit): Lua scripts, prefabs, materials and shaders from the downloaded bundles.
+// The asset loader: Lua scripts, prefabs, materials and shaders from the downloaded bundles.
 using UnityEngine;
 using System;
 using System.Collections;

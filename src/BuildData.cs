@@ -1,4 +1,4 @@
-// Stands in for the game's missing main-scene bridges: building taps and drags forwarded to Lua, building lookup, screen points.
+// The main-scene bridges: building taps and drags forwarded to Lua, building lookup, screen points.
 using UnityEngine;
 using SLua;
 

@@ -1,4 +1,4 @@
-// The game's own C# helpers (missing from the first commit): language, settings, sizes, logging.
+// C# helpers for Lua and the launcher: language, settings, sizes, logging.
 using UnityEngine;
 using UnityEngine.UI;
 using System;

@@ -1,4 +1,4 @@
-// The game's own MonoBehaviour singleton base (missing from the first commit).
+// The MonoBehaviour singleton base: one instance of T on its own GameObject, kept across scenes.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,4 @@
-// Stands in for the game's missing HTTP helper: one GET in the background, answered on the main thread.
+// The HTTP helper: one GET in the background, answered on the main thread.
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;

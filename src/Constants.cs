@@ -1,4 +1,4 @@
-// Stands in for the game's missing network constants and socket/login enums (see CommandPackage, CommandMessage, SocketManager, NetCenter).
+// The network constants and socket/login enums (see CommandPackage, CommandMessage, SocketManager, NetCenter).
 public class Constants
 {
     public const int CMD_HEAD_LEN = 24;             // cmd u16, action u16, 4 extensions u32, body length u32

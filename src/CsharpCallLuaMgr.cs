@@ -1,4 +1,4 @@
-// The game's own C#-to-Lua call helper (missing from the first commit), over LuaSvr.mainState.
+// The C#-to-Lua call helper, over LuaSvr.mainState.
 using SLua;
 
 public class CsharpCallLuaMgr

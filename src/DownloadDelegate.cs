@@ -1,4 +1,4 @@
-// The game's own resource download listener (missing from the first commit), set on DownloadManager.
+// The resource download listener, set on DownloadManager.
 
 public interface DownloadDelegate
 {

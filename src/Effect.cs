@@ -1,4 +1,4 @@
-// Stands in for the game's missing pooled effect: a timed life that ends by returning it to the resource pool.
+// The pooled effect: a timed life that ends by returning it to the resource pool.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,4 @@
-// The game's own event ids (missing from the first commit); kept apart from 30001, 90000-90007 and 990005.
+// The event ids; kept apart from 30001, 90000-90007 and 990005.
 
 public enum EventID
 {

@@ -1,4 +1,4 @@
-// The game's own analytics ("dlog") recorder (missing from the first commit); no dlog server is named, so events are kept and logged.
+// The analytics ("dlog") recorder; no dlog server is named, so events are kept and logged.
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Stands in for the game's missing fight enums: actor states, effect attach points and move-skill phases.
+// The fight enums: actor states, effect attach points and move-skill phases.
 public enum ActionState
 {
     Unknown,

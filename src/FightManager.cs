@@ -1,4 +1,4 @@
-// Stands in for the game's missing fight managers: the fight's event hub and scene objects (cameras, fight group, effect layers).
+// The fight managers: the fight's event hub and scene objects (cameras, fight group, effect layers).
 using UnityEngine;
 using SLua;
 

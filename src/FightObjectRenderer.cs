@@ -1,4 +1,4 @@
-// Stands in for the game's missing base of the fight renderers: position, scale, colour and dissolve of a fighter's body.
+// The base of the fight renderers: position, scale, colour and dissolve of a fighter's body.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,4 @@
-// The game's own frame rate counter (missing from the first commit).
+// The frame rate counter: counts frames and renews Fps every second.
 using UnityEngine;
 
 public class FpsWatcher

@@ -1,4 +1,4 @@
-// The game's own config enums (missing from the first commit); values are stored as ints in "ConfigSetting".
+// The config enums; values are stored as ints in "ConfigSetting".
 
 public class GameConst
 {

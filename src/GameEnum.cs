@@ -1,4 +1,4 @@
-// The game's own battle enums (missing from the first commit).
+// The battle enums: which kind of battle is being fought.
 
 public class GameEnum
 {

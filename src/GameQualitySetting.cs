@@ -1,4 +1,4 @@
-// The game's own quality levels (missing from the first commit); only High shows the simple shadow.
+// The quality levels; only High shows the simple shadow.
 
 public enum GameQualitySetting
 {

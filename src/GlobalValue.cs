@@ -1,4 +1,4 @@
-// The game's own global state and debug output (missing from the first commit).
+// The global state (battle type, debug flag) and debug output.
 using UnityEngine;
 
 public static class GlobalValue

@@ -1,4 +1,4 @@
-// Stands in for the game's missing hero-show helpers: effect attach points, the effect list per hero, and hero voice playback.
+// The hero-show helpers: effect attach points, the effect list per hero, and hero voice playback.
 using System.Collections.Generic;
 using UnityEngine;
 using SLua;

@@ -1,4 +1,4 @@
-// The game's own event receiver interface (missing from the first commit).
+// The interface of an object that receives game events.
 
 public interface IEventReceiver
 {

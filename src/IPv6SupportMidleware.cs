@@ -1,4 +1,4 @@
-// Stands in for the game's missing IPv6/NAT64 helper: picks the address and family SocketManager connects with.
+// The IPv6/NAT64 helper: picks the address and family SocketManager connects with.
 using System;
 using System.Net;
 using System.Net.Sockets;

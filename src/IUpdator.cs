@@ -1,4 +1,4 @@
-// The game's own per-frame update interface (missing from the first commit), ticked by UpdatorManager.
+// The per-frame update interface, ticked by UpdatorManager.
 
 public interface IUpdator
 {

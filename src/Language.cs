@@ -1,4 +1,4 @@
-// The game's own language list (missing from the first commit): the languages LauncherXML holds, valued as UnityEngine.SystemLanguage.
+// The language list: the languages LauncherXML holds, valued as UnityEngine.SystemLanguage.
 
 public enum Language
 {

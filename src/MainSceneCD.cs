@@ -258,16 +258,16 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
                 }
 
                 // Ground delta from old to new finger point, reversed so the map follows the
-                // finger; kept in endMoveDistance to seed inertia.
+                // finger; once applied, kept in endMoveDistance to seed inertia.
                 Vector3 last = newBeginPos - newEndPos;
 
-                endMoveDistance = last;
                 var v = Vector2.Distance(lastMousePos, NewMousePos);
 
                 // Frame jumps over 250 px, such as a finger lifted and put down elsewhere, are
                 // ignored so the camera doesn't leap.
                 if (v <= 250f)
                 {
+                    endMoveDistance = last;
                     MoveCameraEx(last);
                 }
 
@@ -535,8 +535,8 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
     }
     public Vector2 PointToVector2(Vector2 startPoint, Vector2 endPoint, Vector2 point)
     {
-        float x1 = startPoint.x;
-        float y1 = startPoint.y;
+        float x1 = point.x;
+        float y1 = point.y;
         float x2 = startPoint.x;
         float y2 = startPoint.y;
         float x3 = endPoint.x;
@@ -546,7 +546,7 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
 
         Vector2 _resultPos = Vector2.zero;
 
-        // Projects startPoint onto the line through startPoint and endPoint; coinciding endpoints
+        // Projects point onto the line through startPoint and endPoint; coinciding endpoints
         // make the denominator zero.
         _resultPos.x = (x1 * px * px + y1 * py * px - (y3 * x2 - y2 * x3) * py) / (py * py + px * px);
         _resultPos.y = (y1 * py * py + x1 * py * px + (y3 * x2 - y2 * x3) * px) / (py * py + px * px);

@@ -1,4 +1,4 @@
-// Stands in for the game's missing timer helper: a behaviour that other code runs delayed actions on as coroutines.
+// The timer helper: a behaviour that other code runs delayed actions on as coroutines.
 using System;
 using System.Collections;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// The game's own network watcher (missing from the first commit): logs each change of reachability.
+// The network watcher: logs each change of reachability.
 using UnityEngine;
 
 public class NetChecker

@@ -1,4 +1,4 @@
-// Stands in for the game's missing object registry: an int index per GameObject, so Lua can name objects by number.
+// The object registry: an int index per GameObject, so Lua can name objects by number.
 using System.Collections.Generic;
 using UnityEngine;
 

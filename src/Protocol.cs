@@ -1,4 +1,4 @@
-// Stands in for the game's missing generated protobuf messages (login, battle report, PVE fight) with the fields the code uses.
+// The protobuf messages (login, battle report, PVE fight) with the fields the code uses.
 using System.Collections.Generic;
 using ProtoBuf;
 

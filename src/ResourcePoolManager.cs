@@ -1,4 +1,4 @@
-// The game's own instance pool (missing from the first commit), keyed by resource id.
+// The instance pool, keyed by resource id.
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Stands in for the game's missing main-scene and world-map components: fog unlock, the train, Arabic layout marks, render queues, the map.
+// Main-scene and world-map components: fog unlock, the train, Arabic layout marks, render queues, the map.
 using UnityEngine;
 using SLua;
 

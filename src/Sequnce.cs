@@ -1,4 +1,4 @@
-// Stands in for the game's missing baked-mesh animation data: clips of per-frame meshes per model, kept by model id.
+// The baked-mesh animation data: clips of per-frame meshes per model, kept by model id.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-// Stands in for the game's missing protobuf helper: protobuf-net serialization of the message contracts.
+// The protobuf helper: protobuf-net serialization of the message contracts.
 using System.IO;
 
 public static class Serilizer

@@ -1,4 +1,4 @@
-// The game's own plain singleton base (missing from the first commit).
+// The plain singleton base: one T, made on first use.
 
 /// <summary>
 /// Instance makes the one T on first use.

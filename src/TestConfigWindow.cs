@@ -1,4 +1,4 @@
-// The game's own debug config window (missing from the first commit): server, login flow, charge, server list and guide settings.
+// The debug config window: server, login flow, charge, server list and guide settings.
 using UnityEngine;
 using UnityEngine.UI;
 using System;

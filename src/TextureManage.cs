@@ -1,4 +1,4 @@
-// The game's own common texture loader (missing from the first commit): loads them, then tells AppEngine to start Lua.
+// The common texture loader: loads them, then tells AppEngine to start Lua.
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// The game's own updator hub (missing from the first commit): ticks every IUpdator each frame.
+// The updator hub: ticks every IUpdator each frame.
 using UnityEngine;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// The game's own key/value settings store (missing from the first commit), over PlayerPrefs.
+// The key/value settings store, over PlayerPrefs.
 using UnityEngine;
 
 public class UserDefault

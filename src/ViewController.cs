@@ -104,13 +104,14 @@ public class ViewController : MonoBehaviour
                 var curDist = Vector2.Distance(first, second);
 
                 // A jump of more than 250 screen pixels in one frame is treated as a glitch and
-                // does not pan. The last point is still updated.
+                // neither pans nor seeds inertia. The last point is still updated.
                 if (curDist <= 250.00f)
+                {
                     MoveCameraEx(deltaDistance);
+                    endMoveDistance = deltaDistance;
+                }
 
                 first = second;
-
-                endMoveDistance = deltaDistance;
 
                 moveFalg = true;
             }

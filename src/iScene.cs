@@ -1,4 +1,4 @@
-// The game's own scene interface (missing from the first commit): UI, then music, then Lua.
+// The scene interface: UI, then music, then Lua.
 
 public interface iScene
 {

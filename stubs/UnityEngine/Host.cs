@@ -62,6 +62,7 @@ namespace UnityEngine
             foreach (var mb in World.behaviours.ToArray()) if (!mb.destroyed && mb.gameObject.activeInHierarchy) Messages.Send(mb, message, args);
         }
         public static void SendApplicationFocus(bool focus) { SendAll("OnApplicationFocus", new object[] { focus }); }
+        public static void SendApplicationPause(bool pause) { SendAll("OnApplicationPause", new object[] { pause }); }
         public static void SendApplicationQuit() { SendAll("OnApplicationQuit", null); }
 
         public static void Reset()

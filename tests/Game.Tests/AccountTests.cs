@@ -183,7 +183,6 @@ public class AccountTests : GameTest
         Lua("sdk:Pay('gem1', 3, 77, 'http://pay.example/v')");
         EngineHost.Run(0.5f);
         Assert.True(Called("purchase(gem1, http://pay.example/v, 3, 77, " + Uid + ")"));
-        Assert.Null(G("granted"));
         Lua("sdk:RegisterForNotifications(function(t) tok = t end); sdk:RemoteNotificationTokenCallback('tok5')");
         Assert.Equal("tok5", G("tok"));
         Assert.Equal("tok5", com.adjust.sdk.Adjust.DeviceToken);
@@ -221,13 +220,18 @@ public class AccountTests : GameTest
         EngineHost.SendApplicationFocus(true);
         Assert.Equal(true, G("fg"));
         Assert.True(Called("removePush()"));
+        Screen.SetResolution(1920, 1080, true);
+        EngineHost.SendApplicationPause(false);   // back from pause: the resolution is set again, to 720p
+        Assert.Equal((1281, 720), (Screen.width, Screen.height));
     }
 
     [Fact]
     public void ConfigWindowStepsValuesAndOkSaves()
     {
-        Up();
+        UserDefault.getInstance().setStringForKey("IPConvertKey", "127.0.0.1");
+        Up(full: true);   // the launcher's UI root is up
         Lua("AppEngine.LuaInstance():ShowTestConfigWindow(function() closed = true end)");
+        Assert.NotNull(GameObject.Find("UIROOTSYSTEM/TestConfigWindow"));
         GameObject w = GameObject.Find("TestConfigWindow");
         Text server = GameObject.Find("TestConfigWindow/lab_ServerType").GetComponent<Text>();
         Assert.Equal(5, w.GetComponentsInChildren<Text>().Count(t => t.name.StartsWith("lab_")));

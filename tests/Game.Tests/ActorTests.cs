@@ -223,6 +223,8 @@ public class ActorTests : GameTest
         ctrl.ChangeStateImmediately(ActionState.Dead, true, string.Empty);
         EngineHost.Step(); Assert.True(r.IsAction("Dead") && !r.IsEnd("Dead"));
         EngineHost.Step(); Assert.True(!r.IsAction("Dead") && r.IsEnd("Dead"));
+        EngineHost.Run(0.5f); ctrl.ChangeStateImmediately(ActionState.Dead, true, string.Empty);
+        EngineHost.Step(); Assert.True(r.IsAction("Dead"));   // time spent idle does not run the next clip ahead
         EngineHost.FrameTime = 0.07f;   // one mesh a 0.033 s: a slow frame catches up
         ctrl.ChangeStateImmediately(ActionState.Stand, true, string.Empty);
         Assert.Equal("f1f0f2f1", frames());

@@ -111,9 +111,13 @@ public class SceneTests : GameTest
         EngineHost.Run(3); // glide from 0.5, slowing 0.25/s: 1.2 * sum(0.5 - 0.25 k/30), k = 1..59
         Near(step + Vector3.forward * 17.7f, off.localPosition, 0.05f);
         Assert.Equal(true, G("released"));
+        var at = off.localPosition + (Ground(568, 320) - Ground(568, 318)) * 1.2f;
+        Drag(568, 320, 568, 318); Frame(T(568, 8, M)); Frame(T(568, 8, E)); EngineHost.Run(1);
+        Near(at, off.localPosition); // a 2 px move then an ignored jump: too slow to glide
         Frame(T(100, 600, B));
         for (int i = 1; i <= 40; i++) Frame(T(100 + 25 * i, 600 - 25 * i, M));
         Near(new Vector3(-45, 0, 40), off.localPosition);
+        Assert.Equal(new Vector2(4, 0), Camera.main.GetComponent<MainSceneCD>().PointToVector2(Vector2.zero, new Vector2(10, 0), new Vector2(4, 7)));
     }
 
     [Theory]
@@ -197,6 +201,9 @@ public class SceneTests : GameTest
         Frame(T(568, 200, E)); Frame();
         EngineHost.Run(3); // glide from 0.8, slowing 0.4/s: 0.8 * sum(0.8 - 0.4 k/30), k = 1..59
         Near(new Vector3(500, 0, 500) + step + step.normalized * 18.88f, rig.position, 0.05f);
+        var at = rig.position + (Ground(568, 320) - Ground(568, 318)) * 0.8f;
+        Drag(568, 320, 568, 318); Frame(T(568, 8, M)); Frame(T(568, 8, E)); EngineHost.Run(1);
+        Near(at, rig.position); // a 2 px move then an ignored jump: too slow to glide
     }
 
     [Fact]
