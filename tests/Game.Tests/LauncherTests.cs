@@ -107,7 +107,7 @@ public class LauncherTests : GameTest
 
     /// <summary>What the device's Java side answers getBundleVersion: app id, channel, store link, update link, client
     /// version, check version.</summary>
-    static void Bundle(string client, string store)
+    static void BundleInfo(string client, string store)
     {
         AndroidJavaObject.SetAnswer("getBundleVersion", string.Join("==", "app", "channel", store, "https://upd.test", client, client));
     }
@@ -118,7 +118,7 @@ public class LauncherTests : GameTest
     public void FirstStart_ShowsTipAndVersions_DownloadsStartGroups_RunsLauncherLua(SystemLanguage language, string tip)
     {
         Application.systemLanguage = language;
-        Bundle("1.2.3", "https://store.test");
+        BundleInfo("1.2.3", "https://store.test");
         Start(false);
         Until(() => Text("TipText") != null, 5);
         Assert.Equal(tip, Text("TipText"));
@@ -175,7 +175,7 @@ public class LauncherTests : GameTest
     {
         Application.systemLanguage = language;
         Application.version = "0.9.0"; // the CDN's list asks 1.0.0
-        Bundle("0.9.0", "https://store.test/game");
+        BundleInfo("0.9.0", "https://store.test/game");
         Start(false);
         Until(() => Text("lab_desc") != null, 30);
         Assert.Equal(tip, Text("lab_desc"));

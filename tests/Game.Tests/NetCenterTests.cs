@@ -25,6 +25,13 @@ public class NetCenterTests : GameTest
         a.Received.Clear(); b.Received.Clear();
     }
 
+    /// <summary>Both stand-in servers again, on the same ports, with this heartbeat interval (0: none).</summary>
+    static void Listen(double heartbeat)
+    {
+        a.Stop(); b.Stop();
+        a = new StandInGameServer(a.Port, heartbeat); b = new StandInGameServer(b.Port, heartbeat);
+    }
+
     static CommandMessage Got(StandInGameServer s, int cmd, int action)
     {
         return s.Received.LastOrDefault(m => m.Cmd() == cmd && m.Action() == action);
@@ -95,7 +102,7 @@ public class NetCenterTests : GameTest
         finally
         {
             Console.SetError(err);
-            a = new StandInGameServer(a.Port, 0); b = new StandInGameServer(b.Port, 0);
+            Listen(0);
         }
         Assert.True(Regex.Matches(log.ToString(), "_needRetryConnect").Count == 1, log.ToString());
     }
@@ -151,8 +158,7 @@ public class NetCenterTests : GameTest
     public void StopWhileTheServerTalksOrRightAfterConnectingEndsIdle()
     {
         Start();
-        a.Stop(); b.Stop();
-        a = new StandInGameServer(a.Port, 0.002); b = new StandInGameServer(b.Port, 0.002); // heartbeats every 2 ms
+        Listen(0.002); // heartbeats every 2 ms
         try
         {
             for (int i = 0; i <= 30; i++) // the last round stops as soon as the link is up
@@ -165,11 +171,7 @@ public class NetCenterTests : GameTest
                 a.Received.Clear(); b.Received.Clear();
             }
         }
-        finally
-        {
-            a.Stop(); b.Stop();
-            a = new StandInGameServer(a.Port, 0); b = new StandInGameServer(b.Port, 0);
-        }
+        finally { Listen(0); }
     }
 
     [Theory]
