@@ -162,10 +162,15 @@ public class NetCenter : Singleton<NetCenter>
     public void StopNetCenter()
     {
         _CloseSocket();
+        // The clears take obj after the socket is closed: the close joins the receive thread,
+        // which may be waiting for obj; the connect callback sends under it.
+        lock (obj)
+        {
         mAvailableCmdCount = 0;
         sendBuf = receivedBuf = null;
         mReceivedNetCmdVector.Clear();
         prestate  = state = SOCKETSTATE.SS_INIT;
+        }
     }
 
     /// <summary>
@@ -174,6 +179,8 @@ public class NetCenter : Singleton<NetCenter>
     /// </summary>
     public void SendCMDMessage(ref CommandMessage cmd)
     {
+        lock (obj)
+        {
         if (state == SOCKETSTATE.SS_CONNECTED)
         {
             if (sendBuf == null)
@@ -186,6 +193,7 @@ public class NetCenter : Singleton<NetCenter>
                 socket.SendBuf(sendBuf.DataBytes(), sendBuf.DataSize());
                 sendBuf.Reset();
             }
+        }
         }
     }
 

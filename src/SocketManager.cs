@@ -279,9 +279,11 @@ public  class SocketManager
 
     void notifyrecvdata(ref byte[] _buff, int _buffSize)
     {
-        if (IsRunning && !_notifyToExit && _netCenter != null)
+        // The field is read once: stopAndDestory may clear it from the main thread.
+        var netCenter = _netCenter;
+        if (IsRunning && !_notifyToExit && netCenter != null)
         {
-            _netCenter.receivedBufFromCPPCurlWrapper(ref mReadBuf, mReadBufExpectedDataSize);
+            netCenter.receivedBufFromCPPCurlWrapper(ref mReadBuf, mReadBufExpectedDataSize);
         }
     }
 
