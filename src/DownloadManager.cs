@@ -389,6 +389,7 @@ public class DownloadManager : CSingletonMonoBehaviour<DownloadManager>
 		m_isDownloading = true;
 		m_sumDownloadSize = 0;
 		m_lastDeltaTimeDownload = 0;
+		m_debugTime = 0;
 		m_startTime = Time.realtimeSinceStartup;
 		Action<ResInfo, System.Exception> onFinish = delegate (ResInfo info, Exception e)
 		{

@@ -151,21 +151,35 @@ public class LauncherTests : GameTest
     [Fact]
     public void LongDownload_UpdatesProgressAndSpeedTexts()
     {
-        Cdn(dir => { Files("start", "f", 40)(dir); Files("add", "a", 2)(dir); }); // one file a frame at the least: over 1 s of frames
+        Cdn(dir => { Files("start", "f", 40)(dir); Files("add", "a", 10)(dir); }); // one file a frame at the least: over 1 s of frames
         Start(false);
         HashSet<string> seen = new HashSet<string>();
         Until(() => { seen.Add(Text("TipText") ?? ""); seen.Add(Text("DownloadSpeedText") ?? ""); return Engine.m_hasInit; }, 30);
         Assert.Contains(seen, t => Regex.IsMatch(t, @"^Downloading resources\.\.\. ([1-9]|[1-9]\d)%$"));
         Assert.Contains(seen, t => Regex.IsMatch(t, @"^[1-9][\d.]*K?B/s$"));
         Assert.True(File.Exists(Res("f39")));
-        // A second download in the same run: its speeds count its own bytes only.
+        // A second download in the same run: its speeds count its own bytes only. It ends 0.5 s into a report interval.
         EngineHost.FrameTime = 1.5f; // a speed every frame
         seen.Clear();
         bool finished = false;
-        Downloads.CheckAddRes(new List<string> { "a0", "a1" }, () => finished = true);
+        Func<int> fetched = () => Downloads.DownList.Where(r => r.state == ResState.ResState_UseDownloaded).Sum(r => r.size);
+        Downloads.CheckAddRes(new List<string> { "a0", "a1", "a2" }, () => finished = true);
+        Until(() => { seen.Add(Text("DownloadSpeedText")); return fetched() > 0; }, 10);
+        EngineHost.FrameTime = 0.5f;
+        EngineHost.Run(0.5f); // one file a frame at the most: the third is still to come
+        EngineHost.FrameTime = 0; // frames of no time from here
         Until(() => { seen.Add(Text("DownloadSpeedText")); return finished; }, 10);
         Assert.DoesNotContain(seen, t => t.StartsWith("-"));
         Assert.Contains(seen, t => Regex.IsMatch(t, @"^[1-9][\d.]*K?B/s$"));
+        // A third: its first speed comes after 1 s of its own and is its own bytes over its own time.
+        Downloads.CheckAddRes(Enumerable.Range(3, 7).Select(i => "a" + i).ToList(), () => { });
+        Until(() => fetched() > 0, 10);
+        Ui<Text>("DownloadSpeedText").text = "";
+        EngineHost.FrameTime = 0.25f;
+        EngineHost.Run(1);
+        Assert.Equal("", Text("DownloadSpeedText"));
+        EngineHost.Run(0.25f);
+        Assert.Equal(CSharpUtils.NetByteSize((int)(fetched() / 1.25f)) + "/s", Text("DownloadSpeedText"));
     }
 
     [Theory]
