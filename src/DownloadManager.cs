@@ -198,7 +198,7 @@ public class DownloadManager : CSingletonMonoBehaviour<DownloadManager>
 
 	/// <summary>
 	/// When timed-out items were recorded, the whole finish, including saving groups and notifying,
-	/// is skipped and the list is cleared.
+	/// is skipped and those items are downloaded again.
 	/// </summary>
 	void DownloadFinish()
 	{
@@ -209,7 +209,9 @@ public class DownloadManager : CSingletonMonoBehaviour<DownloadManager>
 			{
 			}
 
+			m_downList = new List<ResInfo>(m_downRedoList);
 			m_downRedoList.Clear();
+			Download();
 			return;
 		}
 
@@ -363,7 +365,7 @@ public class DownloadManager : CSingletonMonoBehaviour<DownloadManager>
 		{
 			Debug.LogError("检查热更资源报错  Error: " + err);
 			// Only an error whose Source is FORCE_UPDATE shows the store prompt; any other error
-			// leaves startup waiting with no callback.
+			// checks again.
 			if (err.Source == "FORCE_UPDATE")
 			{
 				if (m_forceUpdate != null)
@@ -371,6 +373,10 @@ public class DownloadManager : CSingletonMonoBehaviour<DownloadManager>
 					m_forceUpdate();
 					m_forceUpdate = null;
 				}
+			}
+			else
+			{
+				DownloadStartRes(m_startFinish, m_forceUpdate);
 			}
 		}
     }

@@ -276,7 +276,7 @@ public class LauncherTests : GameTest
     }
 
     [Fact]
-    public void CdnNotAnswering_LauncherKeepsWaiting()
+    public void CdnNotAnswering_LauncherKeepsChecking()
     {
         mute = ProxyListener();
         Task.Run(async () =>
@@ -302,5 +302,7 @@ public class LauncherTests : GameTest
         lock (held) held.ForEach(c => c.Close());
         Until(() => Log.Contains("检查热更资源报错"), 10);
         waiting();
+        Proxy(Servers.HttpPort); // the CDN answers again: the check is made again and the start goes on
+        Until(() => Engine.m_hasInit, 30);
     }
 }
