@@ -226,6 +226,11 @@ public abstract class SDKInterface :MonoBehaviour {
 			{
 				SendBindRequest();
 			}
+			else
+			{
+				tryLoginCount = 0;
+				CsharpCallLuaMgr.instance.CallLuaFun("include(\"WaitingLayer\").stopWait()");
+			}
 		}
     }
 	public string GetChannelID()
@@ -267,7 +272,7 @@ public abstract class SDKInterface :MonoBehaviour {
 		{
 			 GetBundleVersion();
 		}
-	  return string.Empty;
+	  return checkVersion;
 	}
 	public string GetClientVersion()
 	{

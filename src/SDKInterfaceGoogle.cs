@@ -29,6 +29,7 @@ public class SDKInterfaceGoogle : SDKInterfaceAndroid {
 	 public override void Login(LuaFunction callback)
 	{
 		luaFunc = callback;
+		m_isTempIDCall = false;
 		CsharpCallLuaMgr.instance.CallLuaFun("include(\"WaitingLayer\").startWait(99)");
         try
         {

@@ -115,6 +115,19 @@ public class AccountTests : GameTest
         Assert.Equal("", G("gacc"));
     }
 
+    [Fact]
+    public void GoogleLoginAfterTheGpgsCheckStillLogsIn()
+    {
+        Up();
+        center = new UserCenter(n => "id" + n);
+        Lua("sdk:LoginUDID(function(id) got = id end)");
+        Until(() => G("got") != null);
+        Lua("sdk:CheckGPGS()"); // no Google sign-in answer yet: a guest login
+        Until(() => "id2".Equals(G("got")));
+        Lua("sdk:SetLoginType(10001); sdk:LoginCheck(function(id) got = id end)");
+        Until(() => "id3".Equals(G("got")), 5);
+    }
+
     [Theory]
     [InlineData(10001, "0")]
     [InlineData(10002, "1")]
@@ -162,6 +175,7 @@ public class AccountTests : GameTest
         Assert.Equal(new[] { "902", "happy_developer_ios", "1.1.2.0", "http://pre.update.example/TiTanGenesis_pre" },
             new[] { def.GetAppID(), def.GetChannelID(), def.GetClientVersion(), def.GetUpdLink() });
         Assert.StartsWith("https://itunes.apple.com/", def.GetStoreLink());
+        Assert.EndsWith("/checkVersion.php?plat=ios", def.GetCheckVersion());
     }
 
     [Fact]
