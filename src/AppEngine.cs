@@ -409,7 +409,7 @@ public class AppEngine : CSingletonMonoBehaviour<AppEngine>, IEventReceiver
                             Debug.Log("老ip ping成功的情况下去和新的对比延迟current_ip = " + current_ip);
                             System.Action<int> actionnew = (timenew) =>
                             {
-                                if(timenew <= time)
+                                if(timenew != -1 && timenew <= time)
                                 {
                                     Debug.Log("新ip延迟小,用新的 " + current_ip);
                                     UserDefault.getInstance().setStringForKey("IPConvertKey", current_ip);

@@ -441,7 +441,7 @@ public class Launcher : MonoBehaviour, DownloadDelegate
 		// In the IM_SDK flow the bar stays hidden and act is never invoked from here.
 		if (AppEngine.GetLoginFlow() == AppEngine.GameFlow.IM_SDK)
 		{
-			loadingBar.gameObject.SetActive(false);
+			if (loadingBar != null) loadingBar.gameObject.SetActive(false);
 			return;
 		}
 		if (loadingBar == null)

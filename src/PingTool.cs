@@ -20,10 +20,11 @@ public class PingTool : MonoBehaviour
 	}
 	float timer = 0f;
 	System.Action<int> s_callback;
+	Coroutine m_ping;
 	public void StartCheckPing()
 	{
-		StopCoroutine(PingConnect());
-		StartCoroutine(PingConnect());
+		if (m_ping != null) StopCoroutine(m_ping);
+		m_ping = StartCoroutine(PingConnect());
 	}
 		 
 	IEnumerator PingConnect()

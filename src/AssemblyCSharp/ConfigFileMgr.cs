@@ -32,7 +32,7 @@ namespace AssemblyCSharp
 
             if (node != null)
             {
-                XmlNodeList nodeList = node.ChildNodes;
+                XmlNodeList nodeList = node.SelectNodes("*");
                 foreach (XmlElement el in nodeList)
                 {
                     ret.Add(el.Name, el.InnerText);
