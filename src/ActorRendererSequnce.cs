@@ -80,7 +80,7 @@ public class ActorRendererSequnce : ActorRendererBase
 
 	public override void Update()
 	{
-		if (this.m_curAnimation != null)
+		if (this.m_curAnimation != null && !this.m_isPause)
 		{
 			this.m_updateTime += Time.deltaTime;
 			if (this.m_meshRenderer == null)
@@ -119,9 +119,8 @@ public class ActorRendererSequnce : ActorRendererBase
 			if (this.m_modelID != 0)
 			{
 				this.m_animation = SequnceRendererManager.GetInstance().GetSequneAnimation(this.m_modelID);
-				// The first play indexes the dictionary directly and does not check that the name
-				// exists.
-				this.m_curAnimation = this.m_animation.SequnceAnimationDic[actionName];
+				// The first play leaves no clip playing when the model has none of that name.
+				this.m_animation.SequnceAnimationDic.TryGetValue(actionName, out this.m_curAnimation);
 			}
 		}
 		else if (this.m_animation.SequnceAnimationDic.ContainsKey(actionName))

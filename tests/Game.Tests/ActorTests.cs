@@ -218,6 +218,7 @@ public class ActorTests : GameTest
         var ctrl = new ActorBase(r).GetController(); ctrl.ChangeStateImmediately(ActionState.Stand, true, string.Empty);
         Func<string> frames = () => string.Concat(Enumerable.Range(0, 4).Select(i => { EngineHost.Step(); return r.MeshRenderer.GetComponent<MeshFilter>().sharedMesh.name; }));
         Assert.Equal("f0f1f2f0", frames());   // looping: the last frame is never shown
+        r.SetPause(true); Assert.Equal("f0f0f0f0", frames()); r.SetPause(false);
         Assert.Equal(("lod1", false, false, 8, skin.transform.parent), (skin.sharedMesh.name, skin.enabled, r.m_animator.enabled, r.MeshRenderer.gameObject.layer, r.MeshRenderer.transform.parent));
         Assert.True(r.IsAction("Stand") && !r.IsEnd("Stand"));
         ctrl.ChangeStateImmediately(ActionState.Dead, true, string.Empty);
