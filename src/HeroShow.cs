@@ -157,7 +157,7 @@ public class HeroShow : MonoBehaviour
         }
 
         // Old effects are unloaded here, before the new hero appears; new ones are added as their
-        // async loads finish and are attached in AllCompleted.
+        // async loads finish and are attached in AllCompleted, or at once if it has already run.
         loadEffects(HeroId, isMoreEff(HeroId));
     }
 
@@ -261,6 +261,7 @@ public class HeroShow : MonoBehaviour
                 {
                     HeroEff_Current.Add(obj);
                     obj.SetActive(false);
+                    lateEffectCall(obj);
                 });
             }
         }
@@ -271,7 +272,25 @@ public class HeroShow : MonoBehaviour
             {
                 HeroEff_Current.Add(obj);
                 obj.SetActive(false);
+                lateEffectCall(obj);
             });
+        }
+    }
+
+    /// <summary>
+    /// An effect whose load ends after AllCompleted has shown the hero is attached as AllCompleted
+    /// attaches the others.
+    /// </summary>
+    void lateEffectCall(GameObject obj)
+    {
+        if (hero_Current != null && !isDissolveing && !isDissolved && !isloaded)
+        {
+            var objName = obj.name.Split('(')[0];
+            obj.transform.SetParent(EffectsNode.ShowEffects.ContainsKey(objName) ? EffectsNode.ShowEffects[objName] : hero_Current.transform);
+            obj.transform.localScale = Vector3.one;
+            obj.transform.localPosition = Vector3.zero;
+            obj.transform.localRotation = Quaternion.Euler(Vector3.zero);
+            obj.SetActive(true);
         }
     }
 

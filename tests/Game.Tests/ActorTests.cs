@@ -70,7 +70,7 @@ public class ActorTests : GameTest
         var show = new GameObject("HeroShow").AddComponent<HeroShow>();
         show.HeroSwitch("10002", Fn("a")); EngineHost.Run(0.1f);
         var first = show.transform.GetChild(0);
-        Assert.Equal(("10002_show(Clone)", 10, "Show", 1), (first.name, first.gameObject.layer, State(first), Calls("a")));
+        Assert.Equal(("10002_show(Clone)", 10, "Show", 1, true), (first.name, first.gameObject.layer, State(first), Calls("a"), stage.Find("FxB").GetChild(0).gameObject.activeSelf));
         show.HeroSwitch("77777", Fn("b"));   // not in HeroHave: the 10000 model and effects
         show.HeroSwitch("10003", Fn("c"));   // during the dissolve: only the callback
         EngineHost.Run(0.5f);
