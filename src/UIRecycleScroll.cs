@@ -46,6 +46,7 @@ public class UIRecycleScroll : MonoBehaviour
     RectTransform m_Rect;
     [HideInInspector]
     LuaFunction CreateCellCall;
+    bool m_listening;
 
     protected void Awake()
     {
@@ -91,13 +92,27 @@ public class UIRecycleScroll : MonoBehaviour
         SetContentSize();
         RefreshCells();
 
-        m_ScrollRect.onValueChanged.AddListener((Vector2 data) =>{ OnValueChanged(); });
+        // Only the first load adds the listener; later loads reuse it.
+        if (!m_listening)
+        {
+            m_listening = true;
+            m_ScrollRect.onValueChanged.AddListener((Vector2 data) =>{ OnValueChanged(); });
+        }
 
     }
 
     //重置
     public void Reset()
     {
+        // The cells of the earlier load go with it.
+        foreach (GameObject cell in m_usedObjectDic.Values)
+        {
+            Destroy(cell);
+        }
+        foreach (GameObject cell in m_freedObjectDic.Values)
+        {
+            Destroy(cell);
+        }
         m_usedObjectDic.Clear();
         m_freedObjectDic.Clear();
         m_cellPosDic.Clear();
