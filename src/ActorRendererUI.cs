@@ -83,9 +83,10 @@ public class ActorRendererUI : MonoBehaviour
             return;
         }
 		ray = showCamera.ScreenPointToRay(Input.touches[0].position);
-		// The layer mask value 256 is passed as the ray's maximum distance, not as a layer filter.
+		// Only the character layer (mask 256) is hit. Once a gesture has started, a touch over
+		// empty space still turns the model and ends the gesture.
 		LayerMask layerMask = 256;
-		if (Physics.Raycast(ray, out hitInfo, (float)layerMask.value))
+		if (Physics.Raycast(ray, out hitInfo, float.PositiveInfinity, layerMask.value) || m_rayCastStart)
 		{
             GlobalValue.DebugDrawLine(showCamera.transform.position, hitInfo.point, Color.red, 0f);
 			// A gesture starts only if the touch begins on this object's own collider on the

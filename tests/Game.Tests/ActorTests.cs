@@ -96,7 +96,8 @@ public class ActorTests : GameTest
     [InlineData("ShowCamera", 0, false, false)]
     [InlineData("ShowCamera", 8, true, false)]
     [InlineData("MainCamera", 8, false, false)]
-    public void ShowActorTurnsAndCallsBackForATouchOnItself(string camera, int layer, bool blocked, bool works)
+    [InlineData("ShowCamera", 8, false, true, 900)]   // the touch ends over empty space
+    public void ShowActorTurnsAndCallsBackForATouchOnItself(string camera, int layer, bool blocked, bool works, float endX = 568)
     {
         Cam(camera, 0);
         var go = new GameObject("actor", typeof(BoxCollider)) { layer = layer };
@@ -107,7 +108,7 @@ public class ActorTests : GameTest
         Input.SetAxis("Mouse X", 2);
         foreach (var phase in new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended })
         {
-            Input.SetTouches(new Touch { position = new Vector2(568, 320), phase = phase }); EngineHost.Step();
+            Input.SetTouches(new Touch { position = new Vector2(phase == TouchPhase.Ended ? endX : 568, 320), phase = phase }); EngineHost.Step();
         }
         Assert.Equal((works ? 1 : 0, works ? 288f : 0f, camera == "ShowCamera"), (Calls("ui"), (float)Math.Round(go.transform.eulerAngles.y, 2) % 360, ui.m_isCheck));
     }
