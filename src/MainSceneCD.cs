@@ -94,10 +94,9 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
             float lerSpeed = (base.transform.position.x - -900) / (200 - -900);
             float Speed = lerSpeed * 20;
             ymin = YDown + Speed; ymax = YUp + Speed;
-            // The lower clamp bound is the literal 26, not ymin; ymin and ymax both shift with the
-            // object's x position by up to 20 across the x range -900..200 (x = -350 gives +10, so
-            // ymax = 25).
-            yPos = Mathf.Clamp(value, 26, ymax);
+            // ymin and ymax both shift with the object's x position by up to 20 across the x range
+            // -900..200 (x = -350 gives +10, so ymin = 15 and ymax = 25).
+            yPos = Mathf.Clamp(value, ymin, ymax);
         }
     }
 
@@ -623,9 +622,9 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
 
         if (v3.y < 0)
         {
-            if (base.transform.position.y - ymin < v3.y)
+            if (base.transform.position.y - ymin < -v3.y)
             {
-                v3 *= base.transform.position.y - ymin / v3.y;
+                v3 *= (base.transform.position.y - ymin) / -v3.y;
             }
         }
         Zpos= base.transform.position.z + v3.z;

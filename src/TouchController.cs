@@ -138,17 +138,18 @@ public class TouchController : MonoBehaviour {
 
 
         //向后移动镜头（目前近大远小的视觉差计算在非透视投影下减少场景的Scale）
-        if (Input.GetAxis("Mouse ScrollWheel") < 0)
+        // OnGUI runs once per GUI event; the wheel is read at the one Repaint of each frame.
+        if (Event.current.type == EventType.Repaint && Input.GetAxis("Mouse ScrollWheel") < 0)
         {
-            // The wheel moves the FOV in steps of 1. Because the check happens before the step,
-            // the FOV can reach 61 or drop to 49.
-            if (Camera.main.fieldOfView <= maxFieldOfView)
+            // The wheel moves the FOV in steps of 1 while it is inside 50..60; a FOV between whole
+            // numbers can pass a bound by less than 1.
+            if (Camera.main.fieldOfView < maxFieldOfView)
             {
                 Camera.main.fieldOfView += 1;
             }
         }
         //向前移动镜头（目前近大远小的视觉差计算在非透视投影下场景放大）
-        if (Input.GetAxis("Mouse ScrollWheel") > 0)
+        if (Event.current.type == EventType.Repaint && Input.GetAxis("Mouse ScrollWheel") > 0)
         {
             if (Camera.main.fieldOfView > minFieldOfView)
             {

@@ -274,7 +274,7 @@ public class SceneTests : GameTest
         Pinch(400); Assert.Equal(50f, Fov, 3);
         Input.SetTouches();
         Input.SetAxis("Mouse ScrollWheel", -1);
-        EngineHost.Run(1); Assert.Equal(61f, Fov); // checked before each step of 1
+        EngineHost.Run(1); Assert.Equal(60f, Fov);
         Input.SetAxis("Mouse ScrollWheel", 1);
         EngineHost.Run(1); Assert.Equal(50f, Fov);
     }
