@@ -70,7 +70,7 @@ public class ActorTests : GameTest
         var show = new GameObject("HeroShow").AddComponent<HeroShow>();
         show.HeroSwitch("10002", Fn("a")); EngineHost.Run(0.1f);
         var first = show.transform.GetChild(0);
-        Assert.Equal(("10002_show(Clone)", 10, "Show", 1), (first.name, first.gameObject.layer, State(first), Calls("a")));
+        Assert.Equal(("10002_show(Clone)", 10, "Show", 1, true), (first.name, first.gameObject.layer, State(first), Calls("a"), stage.Find("FxB").GetChild(0).gameObject.activeSelf));
         show.HeroSwitch("77777", Fn("b"));   // not in HeroHave: the 10000 model and effects
         show.HeroSwitch("10003", Fn("c"));   // during the dissolve: only the callback
         EngineHost.Run(0.5f);
@@ -96,7 +96,8 @@ public class ActorTests : GameTest
     [InlineData("ShowCamera", 0, false, false)]
     [InlineData("ShowCamera", 8, true, false)]
     [InlineData("MainCamera", 8, false, false)]
-    public void ShowActorTurnsAndCallsBackForATouchOnItself(string camera, int layer, bool blocked, bool works)
+    [InlineData("ShowCamera", 8, false, true, 900)]   // the touch ends over empty space
+    public void ShowActorTurnsAndCallsBackForATouchOnItself(string camera, int layer, bool blocked, bool works, float endX = 568)
     {
         Cam(camera, 0);
         var go = new GameObject("actor", typeof(BoxCollider)) { layer = layer };
@@ -107,7 +108,7 @@ public class ActorTests : GameTest
         Input.SetAxis("Mouse X", 2);
         foreach (var phase in new[] { TouchPhase.Began, TouchPhase.Moved, TouchPhase.Ended })
         {
-            Input.SetTouches(new Touch { position = new Vector2(568, 320), phase = phase }); EngineHost.Step();
+            Input.SetTouches(new Touch { position = new Vector2(phase == TouchPhase.Ended ? endX : 568, 320), phase = phase }); EngineHost.Step();
         }
         Assert.Equal((works ? 1 : 0, works ? 288f : 0f, camera == "ShowCamera"), (Calls("ui"), (float)Math.Round(go.transform.eulerAngles.y, 2) % 360, ui.m_isCheck));
     }
@@ -218,6 +219,7 @@ public class ActorTests : GameTest
         var ctrl = new ActorBase(r).GetController(); ctrl.ChangeStateImmediately(ActionState.Stand, true, string.Empty);
         Func<string> frames = () => string.Concat(Enumerable.Range(0, 4).Select(i => { EngineHost.Step(); return r.MeshRenderer.GetComponent<MeshFilter>().sharedMesh.name; }));
         Assert.Equal("f0f1f2f0", frames());   // looping: the last frame is never shown
+        r.SetPause(true); Assert.Equal("f0f0f0f0", frames()); r.SetPause(false);
         Assert.Equal(("lod1", false, false, 8, skin.transform.parent), (skin.sharedMesh.name, skin.enabled, r.m_animator.enabled, r.MeshRenderer.gameObject.layer, r.MeshRenderer.transform.parent));
         Assert.True(r.IsAction("Stand") && !r.IsEnd("Stand"));
         ctrl.ChangeStateImmediately(ActionState.Dead, true, string.Empty);
