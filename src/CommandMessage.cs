@@ -304,9 +304,8 @@ public class CommandMessage
     {
         byte[] str = System.Text.Encoding.UTF8.GetBytes(value.ToCharArray());
         int strlen = str.Length;
-        // Reserves only the string bytes; WriteInt then reserves room for the 4-byte prefix
-        // itself.
-        Resize(strlen);
+        // Reserves the string bytes and the 4-byte prefix together.
+        Resize(strlen + sizeof(int));
         WriteInt(strlen);
 
         Array.Copy(str, 0, _data, iWPos, strlen);

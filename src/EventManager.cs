@@ -86,16 +86,18 @@ public class EventManager : IUpdator
 	}
 	
     /// <summary>
-    /// An event posted from inside a handler during this loop changes the list being enumerated and
-    /// throws.
+    /// Only the events queued before this call are sent; one posted from inside a handler stays
+    /// queued for the next call.
     /// </summary>
     public void UpdateByTime(float time)
     {
-		foreach (GameEvent evt in m_events)
+		int count = m_events.Count;
+		for (int i = 0; i < count; i++)
 		{
+            GameEvent evt = m_events[i];
             SendEvent(evt.GetEventType(), evt);
 		}
 		
-		m_events.Clear();
+		m_events.RemoveRange(0, count);
     }
 }

@@ -9,7 +9,8 @@ public class CoreTests : GameTest
     class Receiver : IEventReceiver
     {
         public readonly List<int> Got = new List<int>();
-        public void OnEvent(GameEvent e) { Got.Add(e.GetEventType()); }
+        public System.Action<int> Then = t => { };
+        public void OnEvent(GameEvent e) { Got.Add(e.GetEventType()); Then(e.GetEventType()); }
     }
 
     [Fact]
@@ -27,11 +28,20 @@ public class CoreTests : GameTest
         EngineHost.Step();
         Assert.Equal(2, r.Got.Count);
 
+        // What a handler posts during the tick is sent on the next tick, after the rest of this one.
+        hub.RegisterEventReceiver(r, 4243);
+        r.Then = t => { if (t == 4243) hub.PostEvent(4242); };
+        hub.PostEvent(4243); hub.PostEvent(4243);
+        EngineHost.Step();
+        Assert.Equal(new[] { 4242, 4242, 4243, 4243 }, r.Got);
+        EngineHost.Step();
+        Assert.Equal(6, r.Got.Count);
+
         hub.UnRegisterEventReceiver(r, 4242);
         hub.SendEvent(4242);
         hub.PostEvent(4242);
         EngineHost.Step();
-        Assert.Equal(2, r.Got.Count);
+        Assert.Equal(6, r.Got.Count);
     }
 
     [Fact]
@@ -64,5 +74,9 @@ public class CoreTests : GameTest
         Assert.Equal(7, pbBack.thissvrzoneid);
         Assert.Equal(99, back.ReadInt());
         Assert.False(got.PopNext(ref back));
+
+        CommandMessage big = CommandMessage.NewCommandMessage();
+        big.WriteString(new string('x', 230)); // fits the first buffer, but not with its length
+        Assert.Equal(230, big.ReadString().Length);
     }
 }
