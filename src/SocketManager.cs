@@ -61,8 +61,8 @@ public  class SocketManager
     }
     /// <summary>
     /// Pending writes take priority over reads. Poll waits are in microseconds. ret keeps the last
-    /// result, and a negative one ends the loop, reports the disconnect and clears the buffer
-    /// counters.
+    /// result, and a negative one ends the loop, closes the socket (after an error it no longer
+    /// reports connected, so _close skips it), reports the disconnect and clears the buffer counters.
     /// </summary>
     void _onStreamSocket()
     {
@@ -86,6 +86,10 @@ public  class SocketManager
             {
                 break;
             }
+        }
+        if (ret < 0)
+        {
+            clientSocket.Close();
         }
         _notifyDisconnected();
         _resetBuf();
@@ -144,7 +148,8 @@ public  class SocketManager
     {
         try
         {
-            if (connectThread != null && connectThread.IsAlive)
+            // Not the calling thread itself: a timeout's retry and disconnect notice run on it.
+            if (connectThread != null && connectThread.IsAlive && connectThread != Thread.CurrentThread)
             {
                 connectThread.Abort();
                 connectThread = null;
@@ -204,6 +209,7 @@ public  class SocketManager
             //防止卡死
             clientSocket.EndConnect(iar);
 
+            _tryConnectCount = 0;
             _notifyConnected();
             receiveThread = new Thread(_onStreamSocket);
             receiveThread.IsBackground = true;
@@ -335,7 +341,7 @@ public  class SocketManager
         { 
             SocketError ret;
 
-            int nRet = clientSocket.Receive(mReadBuf, mReadBufDataReadAvailableSize, (Constants.STMINHEADERSIZE), SocketFlags.None, out ret);
+            int nRet = clientSocket.Receive(mReadBuf, mReadBufDataReadAvailableSize, (Constants.STMINHEADERSIZE - mReadBufDataReadAvailableSize), SocketFlags.None, out ret);
             if (ret == SocketError.Success)
             {
                 // A successful receive of 0 bytes means the peer closed.
@@ -360,6 +366,13 @@ public  class SocketManager
                         Debug.LogError(" Socket  packet size is too large, close socket");
                         return -1;
                     }
+                    // A package that is only its length is complete already.
+                    if (mReadBufDataReadAvailableSize == mReadBufExpectedDataSize)
+                    {
+                        notifyrecvdata(ref mReadBuf, mReadBufExpectedDataSize);
+                        mReadBufDataReadAvailableSize = 0;
+                        mReadBufExpectedDataSize = 0;
+                    }
                 }
             }
             else
@@ -382,8 +395,9 @@ public  class SocketManager
                 }
                 else
                 {
-                    //disconnect ?
+                    //disconnect
                     CSharpUtils.LogWarning(" some socket rec error occured");
+                    return -1;
                 }
 
                 // A complete package is handed over, then both counters restart for the next one.

@@ -1,6 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using System.Text.RegularExpressions;
 using NCLogin;
 using Servers;
@@ -30,6 +33,20 @@ public class NetCenterTests : GameTest
     {
         a.Stop(); b.Stop();
         a = new StandInGameServer(a.Port, heartbeat); b = new StandInGameServer(b.Port, heartbeat);
+    }
+
+    /// <summary>Links to a bare listener on the servers' ports; returns the server's end.</summary>
+    static Socket Raw()
+    {
+        Start();
+        a.Stop(); b.Stop();
+        TcpListener[] ls = { new TcpListener(IPAddress.Loopback, a.Port), new TcpListener(IPAddress.Loopback, b.Port) };
+        foreach (TcpListener l in ls) l.Start();
+        Nc.StartConnect("127.0.0.1", ports);
+        Until(() => Nc.GetState() == SOCKETSTATE.SS_CONNECTED, 10);
+        Socket s = ls.First(l => l.Pending()).AcceptSocket();
+        foreach (TcpListener l in ls) l.Stop();
+        return s;
     }
 
     static CommandMessage Got(StandInGameServer s, int cmd, int action)
@@ -202,6 +219,27 @@ public class NetCenterTests : GameTest
         srv.SendToAll(0x2003, 1, new byte[size]);
         if (delivered) Assert.Equal(size, Next().GetCmd());
         else Until(() => Nc.GetState() == SOCKETSTATE.SS_CLOSED, 10);
+    }
+
+    [Fact]
+    public void PackageOfOnlyItsLengthPassesAndPeerCloseMidPackageEndsTheLink()
+    {
+        try
+        {
+            using Socket s = Raw();
+            s.Send(new byte[] { 4, 0 }); // a 4-byte package, its length read in two parts
+            Thread.Sleep(200);
+            CommandMessage m = new CommandMessage();
+            m.PutCmd(0x2001);
+            CommandPackage p = new CommandPackage();
+            p.Push(m);
+            s.Send(new byte[] { 0, 0 }.Concat(p.DataBytes()).ToArray());
+            Assert.Equal(0x2001, Next().Cmd());
+            s.Send(new byte[] { 40, 0, 0, 0, 1 });
+            s.Shutdown(SocketShutdown.Send);
+            Until(() => Nc.GetState() == SOCKETSTATE.SS_CLOSED, 10);
+        }
+        finally { Listen(0); }
     }
 
     [Fact]
