@@ -133,6 +133,8 @@ public class NetCenter : Singleton<NetCenter>
         // Stops a running socket, then clears state, buffers and the received queue, before the
         // new attempt.
         StopNetCenter();
+        lock (obj)
+        {
         if (sendBuf == null)
         {
             sendBuf = new CommandPackage();
@@ -147,6 +149,7 @@ public class NetCenter : Singleton<NetCenter>
             mReceivedNetCmdVector.Clear();
         }
         state = SOCKETSTATE.SS_CONNECTING;
+        }
         // An existing socket means this is a reconnect. It is destroyed even if not running, and
         // the next port in the list is used.
         if (socket != null)
@@ -475,6 +478,9 @@ public class NetCenter : Singleton<NetCenter>
         { 
             prestate = state; 
         }
+        // Under obj: the receive thread pushes heartbeat and login replies into sendBuf.
+        lock (obj)
+        {
         if (state == SOCKETSTATE.SS_CONNECTED)
         {
             if (sendBuf.CommandCount() == 0)
@@ -487,6 +493,7 @@ public class NetCenter : Singleton<NetCenter>
             }
             socket.SendBuf(sendBuf.DataBytes(), sendBuf.DataSize());
             sendBuf.Reset();
+        }
         }
     }
 
