@@ -125,6 +125,32 @@ public class NetCenterTests : GameTest
     }
 
     [Fact]
+    public void ConnectTimeoutIsTriedOnceMoreThenClosed()
+    {
+        using Socket l = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+        l.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+        l.Listen(0);
+        Socket[] queued = Enumerable.Range(0, 4).Select(i => new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp) { Blocking = false }).ToArray();
+        foreach (Socket c in queued) try { c.Connect(l.LocalEndPoint); } catch (SocketException) { } // a full queue answers no more
+        TextWriter err = Console.Error;
+        StringWriter log = new StringWriter();
+        Console.SetError(TextWriter.Synchronized(log));
+        SocketManager sm = new SocketManager();
+        try
+        {
+            sm.Connect("127.0.0.1", ((IPEndPoint)l.LocalEndPoint).Port);
+            Until(() => Nc.GetState() == SOCKETSTATE.SS_CLOSED, 10);
+        }
+        finally
+        {
+            Console.SetError(err);
+            sm.stopAndDestory(); // its timed-out attempts fail later, with no NetCenter to tell
+            foreach (Socket c in queued) c.Dispose();
+        }
+        Assert.True(Regex.Matches(log.ToString(), "_needRetryConnect").Count == 1 && !log.ToString().Contains("_stopConnectThread"), log.ToString());
+    }
+
+    [Fact]
     public void LoginSendsAccountThenFirstRoleAndKeepsRepliesOutOfTheQueue()
     {
         Connect("hero", 7);
