@@ -11,10 +11,10 @@ public class ArabReverse : MonoBehaviour
     
     public void RefreshChildren(GameObject newObj)
     {
-        int i = (int)CSharpUtils.GetDeviceSysLanguage();
-        // Mirroring runs only when the device language value is 1; any other value leaves the
+        int language = (int)CSharpUtils.GetDeviceSysLanguage();
+        // Mirroring runs only when the device language is Arabic; any other language leaves the
         // object untouched.
-        if (i == 1)
+        if (language == (int)Language.Arabic)
         {
 			ResetForm(newObj);
         }
@@ -22,8 +22,8 @@ public class ArabReverse : MonoBehaviour
 
     void Start()
     {
-		int i = (int)CSharpUtils.GetDeviceSysLanguage();
-        if (i == 1)
+		int language = (int)CSharpUtils.GetDeviceSysLanguage();
+        if (language == (int)Language.Arabic)
 		{
 			InitPanel();
 			InitChildren();

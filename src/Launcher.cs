@@ -205,7 +205,7 @@ public class Launcher : MonoBehaviour, DownloadDelegate
 			timer = Time.realtimeSinceStartup;
 			// Only login server 42 goes through IPConvert first; every other server starts the
 			// resource check straight away.
-			if(AppEngine.GetLoginSever() != 42)
+			if(AppEngine.GetLoginSever() != (int)GameConst.LoginSever.Online_NA)
 			{
 				IPConvertFinished();
 			}

@@ -266,7 +266,7 @@ public class NetCenter : Singleton<NetCenter>
                 {
                     // Login reply: the first role's id and key go back as 0x1105/0x01. The reply
                     // is consumed, not queued.
-                    if(msg.Cmd() == 0x1101 && msg.Action() == 0x02)
+                    if(msg.Cmd() == CMD_GAME_LOGIN.CMD && msg.Action() == CMD_GAME_LOGIN.REQ_LOGIN_ACTION_BACK)
                     {
                         var data = msg.DataBytes();
                         // The protobuf payload begins 26 bytes into the message bytes.

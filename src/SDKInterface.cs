@@ -106,7 +106,7 @@ public abstract class SDKInterface :MonoBehaviour {
     {		
 		CsharpCallLuaMgr.instance.CallLuaFun("include(\"WaitingLayer\").startWait(99)");
 		luaFunc = callback;	
-		m_plattype = GetPlattype(10000);
+		m_plattype = GetPlattype((int)GameConst.LoginType.Guest);
 		SendLoginRequest();
     }
 	

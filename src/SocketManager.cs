@@ -224,8 +224,8 @@ public  class SocketManager
                 var loginInfo = Serilizer.Serialize<NCLogin.LoginPB>(t_login);
                 CommandMessage login = new CommandMessage();
                 login.Reset();
-                login.PutCmd(0x1101);
-                login.PutAction(0x01);
+                login.PutCmd(CMD_GAME_LOGIN.CMD);
+                login.PutAction(CMD_GAME_LOGIN.REQ_LOGIN_ACTION);
                 var stream =new ByteArray(loginInfo);
                 login.WriteProtobuf(stream);
                 _netCenter?.SendCMDMessage(ref login);
