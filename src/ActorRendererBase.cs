@@ -200,7 +200,7 @@ public abstract class ActorRendererBase : FightObjectRenderer
 	{
 		Vector3 vector = Camera.main.WorldToScreenPoint(base.gameObject.transform.position);
 		bool result = true;
-		if (vector.x < (float)Screen.width && vector.x > 0f && vector.y < (float)Screen.height && vector.y > 0f)
+		if (vector.x < Screen.width && vector.x > 0f && vector.y < Screen.height && vector.y > 0f)
 		{
 			result = false;
 		}
@@ -488,8 +488,7 @@ public abstract class ActorRendererBase : FightObjectRenderer
 		}
 		this.m_isDestroy = true;
 		// Child effects are released first so they are not pooled together with the actor.
-		Effect[] componentsInChildren = base.transform.GetComponentsInChildren<Effect>();
-		foreach (Effect effect in componentsInChildren)
+		foreach (Effect effect in base.transform.GetComponentsInChildren<Effect>())
 		{
 			effect.DestroyByOther();
 		}
@@ -518,9 +517,8 @@ public abstract class ActorRendererBase : FightObjectRenderer
 		{
 			this.m_gameScale.transform.localScale = this.m_originGameScale;
 		}
-		Scene activeScene = SceneManager.GetActiveScene();
 		// In the LordFight scene the actor is pooled without any reset.
-		if (activeScene.name != "LordFight")
+		if (SceneManager.GetActiveScene().name != "LordFight")
 		{
 			if (this.m_gameScale != null)
 			{
@@ -754,10 +752,9 @@ public abstract class ActorRendererBase : FightObjectRenderer
 	/// </summary>
 	public void InitComponent()
 	{
-		LODSwitcher[] componentsInChildren = base.GetComponentsInChildren<LODSwitcher>();
-		foreach (LODSwitcher lODSwitcher in componentsInChildren)
+		foreach (LODSwitcher lodSwitcher in base.GetComponentsInChildren<LODSwitcher>())
 		{
-			lODSwitcher.enabled = false;
+			lodSwitcher.enabled = false;
 		}
 		this.QualityControll();
 	}

@@ -76,7 +76,6 @@ public class AppEngine : CSingletonMonoBehaviour<AppEngine>, IEventReceiver
 		EventRecordManager.GetInstance().Init();
 		EventRecordManager.GetInstance().SendDlogUrlEvent(10011);
 
-        int i = (int)CSharpUtils.GetDeviceSysLanguage();
         Application.targetFrameRate = 30;
 
         EventManager.GetInstance().RegisterEventReceiver(this, (int)EventID.ASSET_TEXTURE_LOADER_OVER);
@@ -101,15 +100,11 @@ public class AppEngine : CSingletonMonoBehaviour<AppEngine>, IEventReceiver
     public void StartGameLogic()
     {
         timeStarted = Time.realtimeSinceStartup;
-        float time = Time.realtimeSinceStartup;
         CSingletonMonoBehaviour<AssetBundleManager>.Instance.InitManifest();
       
         AssetManager.LoadAllShader();
 
-        time = Time.realtimeSinceStartup;
-
         CSingletonMonoBehaviour<TextureManage>.CreateInstance();
-        time = Time.realtimeSinceStartup;
         ResourcePoolManager.GetInstance().Initialize();
 
         if (IsResEidtor())

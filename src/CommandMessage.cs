@@ -27,8 +27,7 @@ public class CommandMessage
 
     public static CommandMessage NewCommandMessage()
     {
-        CommandMessage buf = new CommandMessage();
-        return buf;
+        return new CommandMessage();
     }
 
     public int Capacity()
@@ -164,7 +163,7 @@ public class CommandMessage
             iRPos += 4;
             return 0.00001f;
         }
-        float value = (float)BitConverter.ToSingle(_data, iRPos);
+        float value = BitConverter.ToSingle(_data, iRPos);
         iRPos += 4;
         return value;
     }
@@ -291,12 +290,11 @@ public class CommandMessage
 
     public void WriteBytes(byte[] src, int off, int len)
     {
-        int copyLen = len;
-        if (copyLen > 0)
+        if (len > 0)
         {
-            Resize(copyLen);
-            Array.Copy(src, off, _data, iWPos, copyLen);
-            iWPos += copyLen;
+            Resize(len);
+            Array.Copy(src, off, _data, iWPos, len);
+            iWPos += len;
         }
     }
 
@@ -441,12 +439,12 @@ public class CommandMessage
 
     public UInt32 GetTargetID()
     {
-        return (UInt32)this.Extension_2();
+        return this.Extension_2();
     }
 
     public UInt32 GetServiceClass()
     {
-        return (UInt32)this.Extension_3();
+        return this.Extension_3();
     }
     #endregion
 }

@@ -14,8 +14,6 @@ public class DnsIpAdress
     {
         try
         {
-            ASCIIEncoding asciiEncoding = new ASCIIEncoding();
-
             //host, ip, aliases
             IPHostEntry hostEnt = Dns.GetHostEntry(server);
 

@@ -109,12 +109,10 @@ public class DownloadManager : CSingletonMonoBehaviour<DownloadManager>
 		{
 			m_downloadType = DownloadType.Add;
 			StopTaskNotBegin();
-			List<string> g;
-			List<string> _g = new List<string>();
-			_g.Add(GetAddGroupName());
-			g = _g;
+			List<string> groups = new List<string>();
+			groups.Add(GetAddGroupName());
 
-			m_downList = ResmgrNative.Instance.GetNeedDownloadRes(g);
+			m_downList = ResmgrNative.Instance.GetNeedDownloadRes(groups);
 
 			if (m_downList.Count > 0)
 			{
@@ -140,15 +138,13 @@ public class DownloadManager : CSingletonMonoBehaviour<DownloadManager>
 
         m_downloadType = DownloadType.CheckAdd;
         StopTaskNotBegin();
-        List<string> g;
-        List<string> _g = new List<string>();
-        _g.Add(GetAddGroupName());
-        g = _g;
+        List<string> groups = new List<string>();
+        groups.Add(GetAddGroupName());
 
         // This assumes m_downList was already assigned by an earlier check or download.
         m_downList.Clear();
 
-        List<ResInfo> all = ResmgrNative.Instance.GetNeedDownloadRes(g);
+        List<ResInfo> all = ResmgrNative.Instance.GetNeedDownloadRes(groups);
 
         foreach (ResInfo ri in all)
         {
@@ -337,12 +333,10 @@ public class DownloadManager : CSingletonMonoBehaviour<DownloadManager>
 		{
 			GlobalValue.DebugLog("CheckResources  Complete");
             ResmgrNative.Instance.taskState.Clear();
-			List<string> g;
-			List<string> _g = new List<string>();
-			_g.Add(GetDefaultGroupName());
-			_g.Add(GetStartGroupName());
-			g = _g;
-			m_downList = ResmgrNative.Instance.GetNeedDownloadRes(g);
+			List<string> groups = new List<string>();
+			groups.Add(GetDefaultGroupName());
+			groups.Add(GetStartGroupName());
+			m_downList = ResmgrNative.Instance.GetNeedDownloadRes(groups);
 			AppEngine.timeStarted = Time.realtimeSinceStartup;
 			if (m_downList.Count > 0)
 			{

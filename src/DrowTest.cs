@@ -44,12 +44,12 @@ public class DrowTest : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDrag
     /// </summary>
     public void CenterToSelected(int page)
     {
-        var cell_x = -DrowTest.cell_x * page;
+        var contentX = -cell_x * page;
         targethorizontal = pages[page];
         index = page;
         nowindex = page;
         rect.horizontalNormalizedPosition = targethorizontal;
-        rect.content.localPosition = new Vector3(cell_x, 0f, 0);
+        rect.content.localPosition = new Vector3(contentX, 0f, 0);
     }
    
     /// <summary>
@@ -102,10 +102,8 @@ public class DrowTest : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDrag
         isDrag = false;
 
 
-        float nowhorizontalNormalized = rect.horizontalNormalizedPosition;
             // A drag turns the page only beyond 20% of cell_x: 950 × 0.2 = 190 pixels.
-            var flag1 = System.Math.Abs(endX - preX) / (float)cell_x > .2f; //CELL_X是一个格子的长度;//修复滑屏偶尔页面加载不出的bug ac41
-            if (flag1)
+            if (System.Math.Abs(endX - preX) / cell_x > .2f) //CELL_X是一个格子的长度;//修复滑屏偶尔页面加载不出的bug ac41
             {
                 // Dragging left advances a page, dragging right goes back.
                 if (endX < preX)
@@ -143,21 +141,21 @@ public class DrowTest : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDrag
     {
         nowindex = Mathf.Clamp(nowindex - 1, 0, pages.Count - 1);
         index = nowindex;
-        targethorizontal = pages[System.Convert.ToInt32(nowindex)];
+        targethorizontal = pages[nowindex];
     }
 
     public void BtnRightGo()
     {
         nowindex = Mathf.Clamp(nowindex + 1, 0, pages.Count - 1);
         index = nowindex;
-        targethorizontal = pages[System.Convert.ToInt32(nowindex)];
+        targethorizontal = pages[nowindex];
     }
 
     public void Go(int page)
     {
         nowindex = Mathf.Clamp(page, 0, pages.Count - 1);
         index = nowindex;
-        targethorizontal = pages[System.Convert.ToInt32(nowindex)];
+        targethorizontal = pages[nowindex];
         if(m_callBack != null)
         {
             m_callBack.call();
@@ -173,15 +171,15 @@ public class DrowTest : MonoBehaviour, IBeginDragHandler, IEndDragHandler, IDrag
     void  UpdatePages()
     {
         var count = rect.content.childCount;
-        var desCount = 0;
+        var activeCount = 0;
         for (int i = 0; i < count; i++)
         {
             if (rect.content.GetChild(i).gameObject.activeSelf)
             {
-                desCount++;
+                activeCount++;
             }
         }
-        count = desCount;
+        count = activeCount;
         // Rebuilt only when the active child count changed and is non-zero. With no active
         // children the old list stays.
         if (pages.Count != count && count!=0)

@@ -510,9 +510,7 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
         Zpos= base.transform.position.z - point.y * MovSpeed;
         Xpos= base.transform.position.x - point.x * MovSpeed;
         Ypos = base.transform.position.y - point.y * MovSpeed / 1100f * 20f;
-        Vector3 pos = new Vector3(Xpos, Ypos, Zpos);
-
-        return pos;
+        return new Vector3(Xpos, Ypos, Zpos);
     }
 
     /// <summary>
@@ -528,9 +526,7 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
         Vector2 v2 = point - startPoint;
         // Sign of the 2D cross product; zero counts as the right side, so points on the edge are
         // inside.
-        bool _right = ((v1.x * v2.y) - (v1.y * v2.x)) <= 0;
-
-        return _right;
+        return ((v1.x * v2.y) - (v1.y * v2.x)) <= 0;
     }
     public Vector2 PointToVector2(Vector2 startPoint, Vector2 endPoint, Vector2 point)
     {
@@ -553,8 +549,7 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
     }
     public Vector2 IgnoreYAxis(Vector3 vector3)
     {
-        Vector2 _result = new Vector2(vector3.x, vector3.z);
-        return _result;
+        return new Vector2(vector3.x, vector3.z);
     }
     Vector3 GetLimitPoint(Vector3 pos)
     {
@@ -711,8 +706,7 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
         }
 
         // Lua decides whether the plot tap goes ahead; false stops it before any camera move.
-        bool flag = CsharpCallLuaMgr.instance.CallPlotClickEnd(System.Int32.Parse(obj.name));
-        if (flag == false)
+        if (!CsharpCallLuaMgr.instance.CallPlotClickEnd(System.Int32.Parse(obj.name)))
         {
             return;
         }

@@ -285,9 +285,7 @@ public abstract class SDKInterface :MonoBehaviour {
 	///login type=10000 表示guest
 	public int GetLoginType()
 	{
-		int userLoginType = (int)GameConst.LoginType.Guest;
-		int loginType = UserDefault.getInstance().getIntegerForKey("LoginType",userLoginType);
-		return loginType;
+		return UserDefault.getInstance().getIntegerForKey("LoginType",(int)GameConst.LoginType.Guest);
 	}
 
 	public void SetLoginType(int type)

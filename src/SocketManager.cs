@@ -189,8 +189,7 @@ public  class SocketManager
 
             IAsyncResult ar = clientSocket.BeginConnect(ipStr, _currPort,  _onConnect_Sucess, clientSocket);
             // No answer within 3000 ms counts as a failed connect.
-            bool reVal = ar.AsyncWaitHandle.WaitOne(3000, true);
-            if (!reVal)
+            if (!ar.AsyncWaitHandle.WaitOne(3000, true))
             {
                 _onConnect_Outtime();
             }

@@ -20,9 +20,8 @@ public class TestConfigWindow
         m_window = new GameObject("TestConfigWindow");
         m_window.transform.SetParent(parent != null ? parent.transform : null, false);
         int row = 0;
-        foreach (AppEngine.ConfigIndex item in Enum.GetValues(typeof(AppEngine.ConfigIndex)))
+        foreach (AppEngine.ConfigIndex ci in Enum.GetValues(typeof(AppEngine.ConfigIndex)))
         {
-            AppEngine.ConfigIndex ci = item;
             m_lines[ci] = AddText(m_window.transform, "lab_" + ci, string.Empty, new Vector3(-100, 150 - row * 60, 0));
             AddButton("btn_" + ci, ">", new Vector3(250, 150 - row * 60, 0)).onClick.AddListener(() => StepConfig(ci));
             Refresh(ci);

@@ -15,8 +15,7 @@ public class UIFollow : MonoBehaviour {
     private void Awake()
     {
         // Only the first UIFollow creates BuildRoot, under UIROOT; the others find it and return.
-        GameObject temp = GameObject.Find("UIROOT/BuildRoot");
-        if (temp != null) return;
+        if (GameObject.Find("UIROOT/BuildRoot") != null) return;
 
         GameObject BuildRoot = new GameObject("BuildRoot");
         Canvas canvas = BuildRoot.AddComponent<Canvas>();

@@ -116,7 +116,6 @@ public class UIRecycleScroll : MonoBehaviour
         m_usedObjectDic.Clear();
         m_freedObjectDic.Clear();
         m_cellPosDic.Clear();
-        Vector2 a = m_Rect.anchoredPosition;
         if (m_direction == Direction.Horizontal)
         {
             m_Rect.anchoredPosition = new Vector2(0, m_Rect.anchoredPosition.y);
@@ -149,12 +148,12 @@ public class UIRecycleScroll : MonoBehaviour
         RectTransform rect = null;
         if (CreateCellCall != null)
         {
-            var n = CreateCellCall.call(name, index + 1);
-            rect = Singleton<ObjectIndexManager>.Instance.GetGameObjectByIndex(Convert.ToInt32(n)).GetComponent<RectTransform>();
+            var objectIndex = CreateCellCall.call(name, index + 1);
+            rect = Singleton<ObjectIndexManager>.Instance.GetGameObjectByIndex(Convert.ToInt32(objectIndex)).GetComponent<RectTransform>();
         }
         if (rect == null)
         {
-            rect = (RectTransform)GameObject.Instantiate(GetCellByType(index).rectTrans);
+            rect = GameObject.Instantiate(GetCellByType(index).rectTrans);
         }
 
         rect.SetParent(transform, false);

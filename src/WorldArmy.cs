@@ -62,13 +62,13 @@ public class WorldArmy
         {
             //起始坐标动画
             Mesh seatMesh = targetObj.GetComponent<MeshFilter>().mesh;
-            int num = seatMesh.vertices.Length;
-            Vector2[] vector2Array = new Vector2[num];
-            for (int index = 0; index < num; ++index)
-                vector2Array[index] = new Vector2((float)Toward, (float)Toward);
+            int vertexCount = seatMesh.vertices.Length;
+            Vector2[] uv2 = new Vector2[vertexCount];
+            for (int index = 0; index < vertexCount; ++index)
+                uv2[index] = new Vector2(Toward, Toward);
             // The facing index is written into every vertex's uv2 for the shader to read; it uses
             // .mesh, which gives this object its own mesh instance.
-            seatMesh.uv2 = vector2Array;
+            seatMesh.uv2 = uv2;
         }
     }
 }

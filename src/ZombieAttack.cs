@@ -43,11 +43,10 @@ public class ZombieAttack : MonoBehaviour
 		get
 		{
 			FSG.MeshAnimator.MeshAnimator tmpMeshAnimator = null;
-			FSG.MeshAnimator.MeshAnimator[] skinnedMeshRenderers = transform.GetComponentsInChildren<FSG.MeshAnimator.MeshAnimator>();
-			for (int i = 0; i < skinnedMeshRenderers.Length; i++)
+			FSG.MeshAnimator.MeshAnimator[] meshAnimators = transform.GetComponentsInChildren<FSG.MeshAnimator.MeshAnimator>();
+			for (int i = 0; i < meshAnimators.Length; i++)
 			{
-				FSG.MeshAnimator.MeshAnimator skin = skinnedMeshRenderers[i];
-				tmpMeshAnimator = skin;
+				tmpMeshAnimator = meshAnimators[i];
 				break;
 			}
 			return tmpMeshAnimator;
@@ -61,8 +60,7 @@ public class ZombieAttack : MonoBehaviour
 			Renderer[] renderers = this.transform.GetComponentsInChildren<Renderer>();
 			for (int i = 0; i < renderers.Length; i++)
 			{
-				Renderer skin = renderers[i];
-				tmpRender = skin;
+				tmpRender = renderers[i];
 				break;
 			}
 			return tmpRender;
