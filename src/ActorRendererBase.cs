@@ -198,9 +198,9 @@ public abstract class ActorRendererBase : FightObjectRenderer
 	/// </summary>
 	public bool IsInSight()
 	{
-		Vector3 vector = Camera.main.WorldToScreenPoint(base.gameObject.transform.position);
+		Vector3 screenPos = Camera.main.WorldToScreenPoint(base.gameObject.transform.position);
 		bool result = true;
-		if (vector.x < Screen.width && vector.x > 0f && vector.y < Screen.height && vector.y > 0f)
+		if (screenPos.x < Screen.width && screenPos.x > 0f && screenPos.y < Screen.height && screenPos.y > 0f)
 		{
 			result = false;
 		}
@@ -587,21 +587,21 @@ public abstract class ActorRendererBase : FightObjectRenderer
 	{
 		if (effect != null)
 		{
-			Transform transform = effect.transform;
+			Transform effectTransform = effect.transform;
 			switch (effectPos)
 			{
 			case ActorEffectPos.Head:
-				transform.parent = this.m_head;
-				transform.localPosition = Vector3.zero;
+				effectTransform.parent = this.m_head;
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			case ActorEffectPos.Body:
 				// Body effects use the hurt point when present, otherwise the actor root.
-				transform.parent = ((!(this.m_hurt == null)) ? this.m_hurt : base.transform);
-				transform.localPosition = Vector3.zero;
+				effectTransform.parent = ((!(this.m_hurt == null)) ? this.m_hurt : base.transform);
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			case ActorEffectPos.Foot:
-				transform.parent = this.m_foot;
-				transform.localPosition = Vector3.zero;
+				effectTransform.parent = this.m_foot;
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			// Pos places the effect at the actor's position in the fight group or effect layer, so
 			// it does not follow the actor afterwards. It keeps the actor's rotation and returns
@@ -609,50 +609,50 @@ public abstract class ActorRendererBase : FightObjectRenderer
 			case ActorEffectPos.Pos:
 				if (GlobalValue.BattleType == GameEnum.BattleType.HeroBattle)
 				{
-					transform.parent = FightManager.GetInstance(null).FightSceneMgr.GetFightGroup().transform;
+					effectTransform.parent = FightManager.GetInstance(null).FightSceneMgr.GetFightGroup().transform;
 				}
 				else if (GlobalValue.BattleType == GameEnum.BattleType.LordBattle)
 				{
-					transform.parent = FightLordSceneManager.GetInstance().m_effectBack;
+					effectTransform.parent = FightLordSceneManager.GetInstance().m_effectBack;
 				}
 				// If the battle type is neither hero nor lord, the parent stays unchanged and this
 				// local position may not match the world position.
-				transform.localPosition = this.GetPosition();
-				transform.localScale = Vector3.one;
-				transform.localRotation = base.transform.rotation;
+				effectTransform.localPosition = this.GetPosition();
+				effectTransform.localScale = Vector3.one;
+				effectTransform.localRotation = base.transform.rotation;
 				effect.InitOnEnable();
 				return effect;
 			case ActorEffectPos.FlyBegin:
-				transform.parent = this.m_effectBegin;
-				transform.localPosition = Vector3.zero;
+				effectTransform.parent = this.m_effectBegin;
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			case ActorEffectPos.LeftHand:
-				transform.parent = this.m_leftHand;
-				transform.localPosition = Vector3.zero;
+				effectTransform.parent = this.m_leftHand;
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			case ActorEffectPos.RightHand:
-				transform.parent = this.m_rightHand;
-				transform.localPosition = Vector3.zero;
+				effectTransform.parent = this.m_rightHand;
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			case ActorEffectPos.PrimaryWeapon:
-				transform.parent = this.m_primaryWeapon;
-				transform.localPosition = Vector3.zero;
+				effectTransform.parent = this.m_primaryWeapon;
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			case ActorEffectPos.SceondWeapon:
-				transform.parent = this.m_secondWeapon;
-				transform.localPosition = Vector3.zero;
+				effectTransform.parent = this.m_secondWeapon;
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			case ActorEffectPos.PrefabChest:
-				transform.SetParent(this.m_prefabChest);
-				transform.localPosition = Vector3.zero;
+				effectTransform.SetParent(this.m_prefabChest);
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			case ActorEffectPos.WorldHead:
-				transform.SetParent(this.m_prefabHead);
-				transform.localPosition = Vector3.zero;
+				effectTransform.SetParent(this.m_prefabHead);
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			case ActorEffectPos.Hurt:
-				transform.parent = ((!(this.m_hurt == null)) ? this.m_hurt : base.transform);
-				transform.localPosition = Vector3.zero;
+				effectTransform.parent = ((!(this.m_hurt == null)) ? this.m_hurt : base.transform);
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			// WorldHurt places the effect at the prefab hurt point in world space, then continues
 			// with the shared reset below.
@@ -661,11 +661,11 @@ public abstract class ActorRendererBase : FightObjectRenderer
 				break;
 			case ActorEffectPos.PrefabHurt:
 				effect.SetParent(this.m_prefabHurt);
-				transform.localPosition = Vector3.zero;
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			case ActorEffectPos.SelfPos:
 				effect.SetParent(base.transform);
-				transform.localPosition = Vector3.zero;
+				effectTransform.localPosition = Vector3.zero;
 				break;
 			default:
 				if (GlobalValue.IsDebug)
@@ -676,8 +676,8 @@ public abstract class ActorRendererBase : FightObjectRenderer
 			}
 			// Attached effects are normalised to unit scale and zero local rotation before being
 			// initialised.
-			transform.localScale = Vector3.one;
-			transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
+			effectTransform.localScale = Vector3.one;
+			effectTransform.localRotation = Quaternion.Euler(0f, 0f, 0f);
 			effect.InitOnEnable();
 			return effect;
 		}
@@ -692,27 +692,27 @@ public abstract class ActorRendererBase : FightObjectRenderer
 	{
 		if (effect != null)
 		{
-			Transform transform = effect.transform;
+			Transform effectTransform = effect.transform;
 			effect.transform.SetParent(FightManager.GetInstance(null).FightSceneMgr.m_fightBack.transform);
 			switch (pos)
 			{
 			case ActorEffectPos.Head:
-				transform.position = this.m_head.position;
+				effectTransform.position = this.m_head.position;
 				break;
 			case ActorEffectPos.Body:
-				transform.position = ((!(this.m_hurt == null)) ? this.m_hurt.position : base.transform.position);
+				effectTransform.position = ((!(this.m_hurt == null)) ? this.m_hurt.position : base.transform.position);
 				break;
 			case ActorEffectPos.Foot:
-				transform.position = this.m_foot.position;
+				effectTransform.position = this.m_foot.position;
 				break;
 			case ActorEffectPos.Pos:
-				transform.localPosition = this.GetPosition();
+				effectTransform.localPosition = this.GetPosition();
 				break;
 			case ActorEffectPos.Hurt:
-				transform.position = ((!(this.m_hurt == null)) ? this.m_hurt.position : base.transform.position);
+				effectTransform.position = ((!(this.m_hurt == null)) ? this.m_hurt.position : base.transform.position);
 				break;
 			case ActorEffectPos.PrefabHurt:
-				transform.position = this.m_prefabHurt.transform.position;
+				effectTransform.position = this.m_prefabHurt.transform.position;
 				break;
 			default:
 				if (GlobalValue.IsDebug)
@@ -721,8 +721,8 @@ public abstract class ActorRendererBase : FightObjectRenderer
 				}
 				break;
 			}
-			transform.localScale = Vector3.one;
-			transform.localRotation = Quaternion.Euler(0f, 0f, 0f);
+			effectTransform.localScale = Vector3.one;
+			effectTransform.localRotation = Quaternion.Euler(0f, 0f, 0f);
 		}
 	}
 

@@ -53,9 +53,9 @@ public class ActorRendererSequnce : ActorRendererBase
 		{
 			return;
 		}
-		foreach (SkinnedMeshRenderer skinnedMeshRenderer2 in base.transform.GetComponentsInChildren<SkinnedMeshRenderer>())
+		foreach (SkinnedMeshRenderer childRenderer in base.transform.GetComponentsInChildren<SkinnedMeshRenderer>())
 		{
-			skinnedMeshRenderer = skinnedMeshRenderer2;
+			skinnedMeshRenderer = childRenderer;
 			break;
 		}
 		if (skinnedMeshRenderer.GetComponent<LODSwitcher>() != null)

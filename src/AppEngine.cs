@@ -560,21 +560,21 @@ public class AppEngine : CSingletonMonoBehaviour<AppEngine>, IEventReceiver
     public static void SaveConfig()
     {
         System.Array configArr = System.Enum.GetValues(typeof(AppEngine.ConfigIndex));
-        string aaa = string.Empty;
+        string configStr = string.Empty;
         foreach (AppEngine.ConfigIndex item in configArr)
         {
             int curValue = SaveConfig(item);
-            if (string.IsNullOrEmpty(aaa))
+            if (string.IsNullOrEmpty(configStr))
             {
-                aaa = System.Convert.ToString(curValue);
+                configStr = System.Convert.ToString(curValue);
             }
             else
             {
-                aaa = aaa + "=" + curValue.ToString();
+                configStr = configStr + "=" + curValue.ToString();
             }
         }
-        Debug.Log("configstr = " + aaa);
-        UserDefault.getInstance().setStringForKey("ConfigSetting", aaa);
+        Debug.Log("configstr = " + configStr);
+        UserDefault.getInstance().setStringForKey("ConfigSetting", configStr);
     }
 
     public static int SaveConfig(ConfigIndex ci, int value = -1)

@@ -388,7 +388,7 @@ public class DownloadManager : CSingletonMonoBehaviour<DownloadManager>
 		DownStartTime = Time.time;
 		m_isDownloading = true;
 		m_sumDownloadSize = 0;
-		m_lastDeltaTimeDownload = 0;
+		m_lastDownloadedSize = 0;
 		m_debugTime = 0;
 		m_startTime = Time.realtimeSinceStartup;
 		Action<ResInfo, System.Exception> onFinish = delegate (ResInfo info, Exception e)
@@ -436,7 +436,7 @@ public class DownloadManager : CSingletonMonoBehaviour<DownloadManager>
 		return result;
 	}
 
-	float m_lastDeltaTimeDownload;
+	float m_lastDownloadedSize;
 
 	float m_debugTime;
 
@@ -447,9 +447,9 @@ public class DownloadManager : CSingletonMonoBehaviour<DownloadManager>
 	public int GetDownloadSpeed()
 	{
 		int curSize = GetDownloadedSize();
-		int result = (int)((curSize - m_lastDeltaTimeDownload) / m_debugTime);
+		int result = (int)((curSize - m_lastDownloadedSize) / m_debugTime);
 		
-		m_lastDeltaTimeDownload = curSize;
+		m_lastDownloadedSize = curSize;
 		
 		return result;
 	}

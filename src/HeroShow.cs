@@ -27,7 +27,7 @@ public class HeroShow : MonoBehaviour
     public Action<GameObject> loadCallCallBack;
 
     private Dictionary<SkinnedMeshRenderer, Material> MoreHero = new Dictionary<SkinnedMeshRenderer, Material>();
-    private Dictionary<SkinnedMeshRenderer, Material> AHero = new Dictionary<SkinnedMeshRenderer, Material>();
+    private Dictionary<SkinnedMeshRenderer, Material> originalMaterials = new Dictionary<SkinnedMeshRenderer, Material>();
 
     private bool isloaded = false;
     private bool isDissolved = false;
@@ -111,10 +111,10 @@ public class HeroShow : MonoBehaviour
         if (hero_Current != null)
         {
             SkinnedMeshRenderer[] skinnedmesh = hero_Current.GetComponentsInChildren<SkinnedMeshRenderer>();
-            AHero.Clear();
+            originalMaterials.Clear();
             for (int i = 0; i < skinnedmesh.Length; i++)
             {
-                AHero.Add(skinnedmesh[i],skinnedmesh[i].material);
+                originalMaterials.Add(skinnedmesh[i],skinnedmesh[i].material);
                 Texture matTexture = skinnedmesh[i].material.GetTexture("_MainTex");
                 if (matTexture != null)
                 {
@@ -132,7 +132,7 @@ public class HeroShow : MonoBehaviour
             _DissTween.OnComplete(() =>
             {
                 hero_Current.SetActive(false);
-                foreach (KeyValuePair<SkinnedMeshRenderer, Material> kp in AHero)
+                foreach (KeyValuePair<SkinnedMeshRenderer, Material> kp in originalMaterials)
                 {
                     kp.Key.material = kp.Value;
                 }

@@ -358,8 +358,8 @@ public class Launcher : MonoBehaviour, DownloadDelegate
 
 				// For a forced update byteSize is 0, so any size placeholder in that text shows a
 				// zero size.
-				string content2 = string.Format(content, CSharpUtils.NetByteSize(byteSize));
-				SetLocaizeString(ref lab_desc, ref content2);
+				string desc = string.Format(content, CSharpUtils.NetByteSize(byteSize));
+				SetLocaizeString(ref lab_desc, ref desc);
 			}
 			if (name == "lab_ok")
 			{
@@ -372,8 +372,8 @@ public class Launcher : MonoBehaviour, DownloadDelegate
 			{
 				string content = string.Empty;
 				tips.TryGetValue("lab_title", out content);
-				Text lab_ok = tf.GetComponent<Text>();
-				SetLocaizeString(ref lab_ok, ref content);
+				Text lab_title = tf.GetComponent<Text>();
+				SetLocaizeString(ref lab_title, ref content);
 			}
 		}
 	}

@@ -91,9 +91,9 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
         {
             // Maps x from -900..200 onto 0..1; x outside that range gives a factor outside 0..1
             // with no clamp.
-            float lerSpeed = (base.transform.position.x - -900) / (200 - -900);
-            float Speed = lerSpeed * 20;
-            ymin = YDown + Speed; ymax = YUp + Speed;
+            float xFactor = (base.transform.position.x - -900) / (200 - -900);
+            float yOffset = xFactor * 20;
+            ymin = YDown + yOffset; ymax = YUp + yOffset;
             // ymin and ymax both shift with the object's x position by up to 20 across the x range
             // -900..200 (x = -350 gives +10, so ymin = 15 and ymax = 25).
             yPos = Mathf.Clamp(value, ymin, ymax);
@@ -122,7 +122,7 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
     private bool m_dragCheck;
     private bool m_pressCheck;
     private float m_totalDis;
-    private Coroutine m_tempCoroutine;
+    private Coroutine m_pressCheckCoroutine;
     void Awake()
     {
         Instance = this;
@@ -226,12 +226,12 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
                 m_pressCheck = true;
                 // Only one press-check coroutine may be pending; a new touch cancels the previous
                 // one so a fast second tap isn't read as a long press.
-                if (m_tempCoroutine != null)
+                if (m_pressCheckCoroutine != null)
                 {
-                    MyTimeTool.GetInstance().StopCoroutine(m_tempCoroutine);
-                    m_tempCoroutine = null;
+                    MyTimeTool.GetInstance().StopCoroutine(m_pressCheckCoroutine);
+                    m_pressCheckCoroutine = null;
                 }
-                m_tempCoroutine = MyTimeTool.GetInstance().StartCoroutine(
+                m_pressCheckCoroutine = MyTimeTool.GetInstance().StartCoroutine(
                     MyTimeTool.GetInstance().DelayToExecute(CheckPress, 0.3F));
                 if (touch.phase == TouchPhase.Began)
                     Drag = touch.position;
@@ -258,16 +258,16 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
 
                 // Ground delta from old to new finger point, reversed so the map follows the
                 // finger; once applied, kept in endMoveDistance to seed inertia.
-                Vector3 last = newBeginPos - newEndPos;
+                Vector3 delta = newBeginPos - newEndPos;
 
-                var v = Vector2.Distance(lastMousePos, NewMousePos);
+                var moveDistance = Vector2.Distance(lastMousePos, NewMousePos);
 
                 // Frame jumps over 250 px, such as a finger lifted and put down elsewhere, are
                 // ignored so the camera doesn't leap.
-                if (v <= 250f)
+                if (moveDistance <= 250f)
                 {
-                    endMoveDistance = last;
-                    MoveCameraEx(last);
+                    endMoveDistance = delta;
+                    MoveCameraEx(delta);
                 }
 
                 lastMousePos = NewMousePos;
@@ -351,14 +351,14 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
 
                 lastDist = dist;
 
-                float distance = Camera.main.fieldOfView;
+                float fieldOfView = Camera.main.fieldOfView;
                 // Each pixel the fingers spread lowers the field of view by 0.1, which zooms in; a
                 // 20 px spread changes it by 2 degrees.
-                distance -= offset * 0.1f * 1f;
+                fieldOfView -= offset * 0.1f;
                 // Lets the pinch go 2 degrees past the 25..41 limits; CameraChangeZoom then eases
                 // it back 0.1 per frame.
-                distance = Mathf.Clamp(distance, minFieldOfView - 2, maxFieldOfView + 2);
-                Camera.main.fieldOfView = distance;
+                fieldOfView = Mathf.Clamp(fieldOfView, minFieldOfView - 2, maxFieldOfView + 2);
+                Camera.main.fieldOfView = fieldOfView;
 
                 MoveCameraZoom();
             }
@@ -407,12 +407,12 @@ public class MainSceneCD : MonoBehaviour, iScene, IEventReceiver
             timeSpeed += Time.deltaTime;
             // Glide speed drops linearly by speedAdd (0.25) per second: from 0.5 it reaches zero
             // after 2 seconds.
-            float moveddd = curSpeedMax - speedAdd * timeSpeed;
-            if (moveddd > 0)
+            float glideSpeed = curSpeedMax - speedAdd * timeSpeed;
+            if (glideSpeed > 0)
             {
                 // Keeps the direction of the last drag frame and scales only its length.
-                Vector3 last = endMoveDistance.normalized * moveddd;
-                MoveCameraEx(last);
+                Vector3 glideDelta = endMoveDistance.normalized * glideSpeed;
+                MoveCameraEx(glideDelta);
             }
             else
             {

@@ -41,14 +41,14 @@ public class NetCenter : Singleton<NetCenter>
                     ports.Add(Convert.ToInt32(t));
                 }
                 var r = new Random();
-                var retId = r.Next(0, ports.Count);
-                return ports[retId];
+                var index = r.Next(0, ports.Count);
+                return ports[index];
             }
             else
             {
-                var retId = Convert.ToInt32(_port);
-                ports.Add(retId);
-                return retId;
+                var port = Convert.ToInt32(_port);
+                ports.Add(port);
+                return port;
             }
         }
         return server_port;
@@ -60,7 +60,7 @@ public class NetCenter : Singleton<NetCenter>
     /// <returns></returns>
     private int SwitchPort(int port)
     {
-        var retId = ports[0];
+        var nextPort = ports[0];
         var index = 0;
         for(int i = 0; i < ports.Count; i++)
         {
@@ -72,10 +72,10 @@ public class NetCenter : Singleton<NetCenter>
         }
         if(index < ports.Count-1)
         {
-            retId = ports[index + 1];
+            nextPort = ports[index + 1];
         }
 
-        return retId;
+        return nextPort;
     }
     #endregion
 

@@ -175,11 +175,11 @@ public  class SocketManager
     {
         try
         {
-            AddressFamily type;
+            AddressFamily addressFamily;
             var ipStr =string.Empty;
-            IPv6SupportMidleware.getIPType(_currIP, _currPort.ToString(), out ipStr, out type);
+            IPv6SupportMidleware.getIPType(_currIP, _currPort.ToString(), out ipStr, out addressFamily);
 
-            clientSocket = new Socket(type, SocketType.Stream, ProtocolType.Tcp);
+            clientSocket = new Socket(addressFamily, SocketType.Stream, ProtocolType.Tcp);
             // Disables Nagle so small command packages are sent without delay.
             clientSocket.NoDelay = true;
 

@@ -47,9 +47,9 @@ public class TouchController : MonoBehaviour {
                 // Both screen points are projected onto the y=0 ground plane, so the camera pans
                 // by the world distance under the finger. The scene follows the finger instead of
                 // moving at a fixed pixel speed.
-                Vector3 Old = this.GetPoint(lastMousePos);
-                Vector3 New = this.GetPoint(NewMousePos);
-                Vector3 dir = Old - New;
+                Vector3 oldPoint = this.GetPoint(lastMousePos);
+                Vector3 newPoint = this.GetPoint(NewMousePos);
+                Vector3 dir = oldPoint - newPoint;
                 //  直接使用触点坐标。表现效果跟鼠标移动完全相同，这样做很好！  
                 //如果是在电脑上，那么鼠标点击事实上只会返回(0,0).而不会是屏幕坐标。所以在这里把触点坐标作为拖动的起始坐标是最好了。  
 
@@ -79,12 +79,12 @@ public class TouchController : MonoBehaviour {
                 lastDis = dis;
 
                 //缩放办法1：
-                float t = Camera.main.fieldOfView;
+                float fieldOfView = Camera.main.fieldOfView;
                 // Spreading the fingers by 50 pixels lowers the FOV by 10, which zooms in; the
                 // result is clamped to the range 50 to 60.
-                t -= scaleValue * 0.2f;
-                t = Mathf.Clamp(t, minFieldOfView, maxFieldOfView);
-                Camera.main.fieldOfView = t;
+                fieldOfView -= scaleValue * 0.2f;
+                fieldOfView = Mathf.Clamp(fieldOfView, minFieldOfView, maxFieldOfView);
+                Camera.main.fieldOfView = fieldOfView;
 
 
 
@@ -128,9 +128,9 @@ public class TouchController : MonoBehaviour {
         if (Event.current.type == EventType.MouseDrag)
         {
             NewMousePos = Input.mousePosition;
-            Vector3 Old = this.GetPoint(lastMousePos);
-            Vector3 New = this.GetPoint(NewMousePos);
-            Vector3 dir = Old - New;
+            Vector3 oldPoint = this.GetPoint(lastMousePos);
+            Vector3 newPoint = this.GetPoint(NewMousePos);
+            Vector3 dir = oldPoint - newPoint;
             controller.Move(-dir);
 
             lastMousePos = NewMousePos;

@@ -73,12 +73,12 @@ public class UIRecycleScroll : MonoBehaviour
 
     public void LuaReload(LuaTable typeList)
     {
-        List<int> array = new List<int>();
-        foreach (LuaTable.TablePair o in typeList)
+        List<int> types = new List<int>();
+        foreach (LuaTable.TablePair pair in typeList)
         {
-            array.Add(Convert.ToInt32(o.value));
+            types.Add(Convert.ToInt32(pair.value));
         }
-        Reload(array.ToArray());
+        Reload(types.ToArray());
     }
 
     /// <summary>
@@ -181,22 +181,22 @@ public class UIRecycleScroll : MonoBehaviour
     {
         // Counts leading items until their summed size reaches the viewport, so the last one may
         // overhang. Spacing is ignored. Example: viewport 300, items 100 tall gives 3.
-        int num = 0;
-        float num1 = 0;
+        int count = 0;
+        float filledLength = 0;
         Vector2 size = m_ScrollRect.GetComponent<RectTransform>().sizeDelta;
         for (int i = 0; i < m_typeArray.Length; i++)
         {
-            if (num1 < (m_direction == Direction.Horizontal ? size.x : size.y))
+            if (filledLength < (m_direction == Direction.Horizontal ? size.x : size.y))
             {
-                num1 += m_direction == Direction.Horizontal ? GetCellByType(i).rectTrans.sizeDelta.x : GetCellByType(i).rectTrans.sizeDelta.y;
-                num++;
+                filledLength += m_direction == Direction.Horizontal ? GetCellByType(i).rectTrans.sizeDelta.x : GetCellByType(i).rectTrans.sizeDelta.y;
+                count++;
             }
             else
             {
                 break;
             }
         }
-        return num;
+        return count;
 
     }
 

@@ -144,17 +144,17 @@ public class UiTabButton : MonoBehaviour
 
     protected bool CheckIndex(int index, bool needLog = true)
     {
-        bool flag = index >= 0;
+        bool isValid = index >= 0;
         if (m_init)
         {
-            flag = flag && index < m_toggles.Length;
+            isValid = isValid && index < m_toggles.Length;
         }
-        if (!flag)
+        if (!isValid)
         {
             if (needLog)
             {
             }
         }
-        return flag;
+        return isValid;
     }
 }

@@ -96,10 +96,10 @@ public class ViewController : MonoBehaviour
                 // Both screen points are projected onto the y = 0 ground plane, so the delta is in
                 // world units. Subtracting the new point from the old one moves the view opposite
                 // to the finger, which keeps the ground under the finger.
-                Vector3 firstDis = CalculatePoint(first);
-                Vector3 secondDis = CalculatePoint(second);
+                Vector3 firstPoint = CalculatePoint(first);
+                Vector3 secondPoint = CalculatePoint(second);
 
-                Vector3 deltaDistance = firstDis - secondDis;
+                Vector3 deltaDistance = firstPoint - secondPoint;
 
                 var curDist = Vector2.Distance(first, second);
 
@@ -189,7 +189,7 @@ public class ViewController : MonoBehaviour
     void MoveCameraEx(Vector3 delta, bool flag = false)
     {
         Vector3 newLocalPosition = transform.localPosition + delta * MoveSpeed;
-        Vector3 newLocalPosition1 = newLocalPosition;
+        Vector3 hardClampedPosition = newLocalPosition;
 
         // The position may overshoot the 0 to 1000 map range by 1 unit. That overshoot is later
         // tweened back.
@@ -198,12 +198,12 @@ public class ViewController : MonoBehaviour
 
         // This is the hard-clamped copy. If it differs from the soft-clamped position, the view is
         // outside the map and needs to bounce back.
-        newLocalPosition1.x = Mathf.Clamp(newLocalPosition1.x, 0, 1000);
-        newLocalPosition1.z = Mathf.Clamp(newLocalPosition1.z, 0, 1000);
+        hardClampedPosition.x = Mathf.Clamp(hardClampedPosition.x, 0, 1000);
+        hardClampedPosition.z = Mathf.Clamp(hardClampedPosition.z, 0, 1000);
 
-        transform.transform.localPosition = newLocalPosition;
+        transform.localPosition = newLocalPosition;
 
-        if (newLocalPosition1 - newLocalPosition != Vector3.zero)
+        if (hardClampedPosition - newLocalPosition != Vector3.zero)
             m_bounceFlag = true;
         else
             m_bounceFlag = false;

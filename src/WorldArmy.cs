@@ -11,14 +11,14 @@ public class WorldArmy
 
     public static int ArmyToWard(Vector3 finishCoords , Vector3 beginCoords)
     {
-        int type = 0;
+        int sign = 0;
         //根据相机处理兵马转向角度的偏移
-        type = finishCoords.z - Camera.main.transform.position.z > 0 ? 1 : -1;
-        Vector3 newFinishCoords = type * LuaSceneObjectFind.WorldToScreenPoint(finishCoords);
+        sign = finishCoords.z - Camera.main.transform.position.z > 0 ? 1 : -1;
+        Vector3 newFinishCoords = sign * LuaSceneObjectFind.WorldToScreenPoint(finishCoords);
 
         //根据相机处理兵马转向角度的偏移
-        type = beginCoords.z - Camera.main.transform.position.z > 0 ? 1 : -1;
-        Vector3 newBeginCoords = type * LuaSceneObjectFind.WorldToScreenPoint(beginCoords);
+        sign = beginCoords.z - Camera.main.transform.position.z > 0 ? 1 : -1;
+        Vector3 newBeginCoords = sign * LuaSceneObjectFind.WorldToScreenPoint(beginCoords);
 
         //初始化方向
         Vector2 mDirvec = new Vector2(newFinishCoords.x - newBeginCoords.x, newFinishCoords.y - newBeginCoords.y);

@@ -41,7 +41,7 @@ public class ZombieSpawn : MonoBehaviour
 	/// <summary>
 	/// 控制显示加特林攻击的特效
 	/// </summary>
-	bool showGatlingFx;
+	bool gatlingFxHidden;
 	private ZombieAttack zombieAttack;
 	#region 是否正在生成僵尸
 	/// <summary>
@@ -136,23 +136,23 @@ public class ZombieSpawn : MonoBehaviour
 				isInvokeSpawn = true;
 			}
 		}
-		// showGatlingFx true means the effect is off, and SetActive runs only on a change. It
+		// SetActive runs only when gatlingFxHidden changes. It
 		// starts false, so the first frame with no zombies turns the effect off. gatlingFx must be
 		// assigned.
 		if (currentZombiesCount > 0)
 		{
-			if (showGatlingFx)
+			if (gatlingFxHidden)
 			{
 				gatlingFx.SetActive(true);
-				showGatlingFx = false;
+				gatlingFxHidden = false;
 			}
 		}
 		else
 		{
-			if (!showGatlingFx)
+			if (!gatlingFxHidden)
 			{
 				gatlingFx.SetActive(false);
-				showGatlingFx = true;
+				gatlingFxHidden = true;
 			}
 		}
 	}
@@ -170,12 +170,12 @@ public class ZombieSpawn : MonoBehaviour
 				if (zombieIds.Length > 0)
 				{
 					int randomId = zombieIds[UnityEngine.Random.Range(0, zombieIds.Length)];
-					GameObject zombieAttack1 = ResourcePoolManager.GetInstance().SpawnResourceSynchronous(randomId);
+					GameObject zombie = ResourcePoolManager.GetInstance().SpawnResourceSynchronous(randomId);
 					// Parenting to the point is what the five-child cap above counts.
-					zombieAttack1.transform.parent = spawnPosList[randompos].transform;
-					zombieAttack1.transform.localPosition = Vector3.zero;
-					zombieAttack1.transform.eulerAngles = new Vector3(0, -50, 0);
-					zombieAttack = zombieAttack1.GetComponent<ZombieAttack>();
+					zombie.transform.parent = spawnPosList[randompos].transform;
+					zombie.transform.localPosition = Vector3.zero;
+					zombie.transform.eulerAngles = new Vector3(0, -50, 0);
+					zombieAttack = zombie.GetComponent<ZombieAttack>();
 					if (zombieAttack)
 					{
 						zombieAttack.ZombieSpawn = this;
