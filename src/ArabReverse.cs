@@ -117,7 +117,7 @@ public class ArabReverse : MonoBehaviour
         List<GameObject> children = new List<GameObject>();
         foreach (Transform child in gameObj.transform)
         {
-            children.Add(child.transform.gameObject);
+            children.Add(child.gameObject);
         }
         foreach (GameObject obj in children)
         {
@@ -217,8 +217,7 @@ public class ArabReverse : MonoBehaviour
                 vectMax = new Vector2(System.Math.Abs(1 - vectMax.x), vectMax.y);
                 if(vectMin.x > vectMax.x)
                 {
-                    float tempFloat = 0.0f;
-                    tempFloat = vectMin.x;
+                    float tempFloat = vectMin.x;
                     vectMin.x = vectMax.x;
                     vectMax.x = tempFloat;
                 }

@@ -211,7 +211,7 @@ public class Launcher : MonoBehaviour, DownloadDelegate
 			}
 			else
 			{
-				CSingletonMonoBehaviour<AppEngine>.Instance.IPConvert(new System.Action(IPConvertFinished));
+				CSingletonMonoBehaviour<AppEngine>.Instance.IPConvert(IPConvertFinished);
 			}
 		}
 	}

@@ -314,7 +314,6 @@ public class NetCenter : Singleton<NetCenter>
                             //客户端发起战斗
                             m_battleReport = t_battleReport;
                             battleReportID = t_battleReport.BattleReportID;
-                            var ti = t_battleReport.IsWin;
                         }
                     }
                     catch (Exception e)
@@ -361,7 +360,6 @@ public class NetCenter : Singleton<NetCenter>
                             battleReportID = t_battleReport.BattleReportID;
                             GlobalValue.DebugError("BATTLEREPORTID:" + battleReportID);
                             
-                            var ti = t_battleReport.IsWin;
                         }
                     }
                     catch (Exception e)
@@ -383,7 +381,6 @@ public class NetCenter : Singleton<NetCenter>
                             //客户端发起战斗
                             m_battleReport = t_battleReport;
                             battleReportID = t_battleReport.BattleReportID;
-                            var ti = t_battleReport.IsWin;
                         }
                     }
                     catch (Exception e)

@@ -19,7 +19,7 @@ public class PlotsData : MonoBehaviour
         {
             if (BlockData.ContainsKey(item.name))
                 continue;
-            BlockData.Add(item.name, item.transform);
+            BlockData.Add(item.name, item);
         }
     }
     //解锁地块

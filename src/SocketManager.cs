@@ -203,8 +203,6 @@ public  class SocketManager
     {
         try
         {
-            Socket client = (Socket)iar.AsyncState;
-
             //防止卡死
             clientSocket.EndConnect(iar);
 

@@ -94,7 +94,7 @@ namespace SLua {
 		static Action<IntPtr> sdkInterfaceGoogleReg;
 		static Action<IntPtr> sdkInterfaceIOSReg;
 		/// <summary>
-		/// Returns one registration routine per exposed type, 81 in all. Each routine takes the
+		/// Returns one registration routine per exposed type, 80 in all. Each routine takes the
 		/// native Lua state pointer and adds its type to it. The array itself is new on every call,
 		/// so callers may reorder or change it without touching the cache. Only the delegates
 		/// inside it are shared between calls.
